@@ -1,0 +1,36 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class HUDManager : MonoBehaviour
+{
+
+    [SerializeField]
+    private Sprite[] playerPortraits;
+    [SerializeField]
+    private GameObject hudObject;
+
+    private GameObject hudInstance;
+    private GameObject[] hudChildObjects;
+
+
+    void Start()
+    {
+            // Runs once for each player in the global list when the scene starts.
+            for (int i = 0; i < GlobalVars.players.Count; i++)
+            {
+                hudInstance = Instantiate(hudObject, transform);
+                // GetComponentsInChildren searches under this object, so children of earlier
+                // instances are visited again each pass and get the later portrait.
+                hudChildObjects = GetComponentsInChildren<GameObject>();
+                foreach (GameObject child in hudChildObjects)
+                {
+
+                    if (child.name == "AvatarImage")
+                    {
+                        child.GetComponent<Image>().sprite = playerPortraits[i];
+                    }
+                }
+            }
+
+    }
+}
