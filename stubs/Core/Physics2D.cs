@@ -1,0 +1,241 @@
+// Stand-in for the engine's 2D physics (UnityEngine): bodies move by velocity, axis-aligned boxes
+// and circles overlap (rotation ignored), trigger/collision messages, overlap and line queries.
+// No gravity, no drag applied, no collision response.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Tilemaps;
+
+namespace UnityEngine
+{
+    public enum ForceMode2D { Force = 0, Impulse = 1 }
+
+    public sealed class Rigidbody2D : Component
+    {
+        [SerializeField] float m_Mass = 1f, m_GravityScale = 1f, m_LinearDrag;
+        [SerializeField] bool m_IsKinematic;
+
+        public Vector2 velocity { get; set; }
+        public float gravityScale { get => m_GravityScale; set => m_GravityScale = value; }
+        public float drag { get => m_LinearDrag; set => m_LinearDrag = value; }
+        public bool isKinematic { get => m_IsKinematic; set => m_IsKinematic = value; }
+
+        public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force) =>
+            velocity = velocity + force * ((mode == ForceMode2D.Impulse ? 1f : Time.fixedDeltaTime) / m_Mass);
+    }
+
+    public class Collider2D : Behaviour
+    {
+        [SerializeField] bool m_IsTrigger;
+        [SerializeField] Vector2 m_Offset;
+
+        public bool isTrigger { get => m_IsTrigger; set => m_IsTrigger = value; }
+        public Vector2 offset { get => m_Offset; set => m_Offset = value; }
+
+        public Bounds bounds
+        {
+            get
+            {
+                int k = Shape(out var c, out var h);
+                return new Bounds(c, k == 1 ? new Vector3(2 * h.x, 2 * h.y, 0) : k == 2 ? new Vector3(2 * h.x, 2 * h.x, 0) : new Vector3(0, 0, 0));
+            }
+        }
+
+        internal Rigidbody2D Body
+        {
+            get
+            {
+                for (var t = transform; t != null; t = t.p)
+                {
+                    var r = t.go.GetComponent<Rigidbody2D>();
+                    if (r != null) return r;
+                }
+                return null;
+            }
+        }
+
+        // 0 none, 1 box (c, half extents h), 2 circle (c, radius h.x); world space.
+        internal virtual int Shape(out Vector2 c, out Vector2 h) { c = transform.position; h = default; return 0; }
+
+        internal Vector2 Center(out Vector3 s)
+        {
+            s = transform.lossyScale;
+            return (Vector2)transform.position + new Vector2(m_Offset.x * s.x, m_Offset.y * s.y);
+        }
+    }
+
+    public sealed class BoxCollider2D : Collider2D
+    {
+        [SerializeField] Vector2 m_Size = new Vector2(1, 1);
+        public Vector2 size { get => m_Size; set => m_Size = value; }
+
+        internal override int Shape(out Vector2 c, out Vector2 h)
+        {
+            c = Center(out var s);
+            h = new Vector2(System.Math.Abs(m_Size.x * s.x) / 2, System.Math.Abs(m_Size.y * s.y) / 2);
+            return 1;
+        }
+    }
+
+    public sealed class CircleCollider2D : Collider2D
+    {
+        [SerializeField] float m_Radius = 0.5f;
+        public float radius { get => m_Radius; set => m_Radius = value; }
+
+        internal override int Shape(out Vector2 c, out Vector2 h)
+        {
+            c = Center(out var s);
+            h = new Vector2(m_Radius * System.Math.Max(System.Math.Abs(s.x), System.Math.Abs(s.y)), 0);
+            return 2;
+        }
+    }
+
+    public class Collision2D
+    {
+        internal Collider2D m_Collider, m_OtherCollider;
+        public GameObject gameObject => m_Collider.gameObject;
+    }
+
+    public struct RaycastHit2D
+    {
+        internal Collider2D m_Collider;
+        internal float m_Fraction;
+        public Collider2D collider => m_Collider;
+    }
+
+    public static class Physics2D
+    {
+        static readonly HashSet<(Collider2D, Collider2D)> ignored = new HashSet<(Collider2D, Collider2D)>();
+        static Dictionary<(Collider2D, Collider2D), bool> contacts = new Dictionary<(Collider2D, Collider2D), bool>();
+
+        static (Collider2D, Collider2D) Key(Collider2D a, Collider2D b) => a.id < b.id ? (a, b) : (b, a);
+
+        public static void IgnoreCollision(Collider2D collider1, Collider2D collider2) => IgnoreCollision(collider1, collider2, true);
+        public static void IgnoreCollision(Collider2D collider1, Collider2D collider2, bool ignore)
+        {
+            if (ignore) ignored.Add(Key(collider1, collider2)); else ignored.Remove(Key(collider1, collider2));
+        }
+
+        public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = -5) =>
+            Live().Where(c => (layerMask & (1 << c.gameObject.layer)) != 0 && Overlap(2, point, new Vector2(radius, 0), c)).ToArray();
+
+        public static RaycastHit2D[] LinecastAll(Vector2 start, Vector2 end, int layerMask = -5)
+        {
+            var hits = new List<RaycastHit2D>();
+            var d = end - start;
+            foreach (var c in Live())
+            {
+                if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
+                int k = c.Shape(out var o, out var h);
+                float t = k == 1 ? SegBox(start, d, o, h) : k == 2 ? SegCircle(start, d, o, h.x) : -1;
+                if (t >= 0) hits.Add(new RaycastHit2D { m_Collider = c, m_Fraction = t });
+            }
+            return hits.OrderBy(x => x.m_Fraction).ToArray();
+        }
+
+        static List<Collider2D> Live() =>
+            World.objects.ToArray().Where(g => g.activeInHierarchy).SelectMany(g => g.comps.OfType<Collider2D>()).Where(c => c.enabled).ToList();
+
+        static bool Overlap(int ka, Vector2 ca, Vector2 ha, Collider2D b)
+        {
+            int kb = b.Shape(out var cb, out var hb);
+            if (ka == 0 || kb == 0) return false;
+            if (ka == 2 && kb == 1) (ka, ca, ha, kb, cb, hb) = (kb, cb, hb, ka, ca, ha);
+            float dx = cb.x - ca.x, dy = cb.y - ca.y;
+            if (ka == 1 && kb == 1) return System.Math.Abs(dx) <= ha.x + hb.x && System.Math.Abs(dy) <= ha.y + hb.y;
+            if (ka == 1)
+            {
+                dx -= System.Math.Clamp(dx, -ha.x, ha.x);
+                dy -= System.Math.Clamp(dy, -ha.y, ha.y);
+                return dx * dx + dy * dy <= hb.x * hb.x;
+            }
+            return dx * dx + dy * dy <= (ha.x + hb.x) * (ha.x + hb.x);
+        }
+
+        static float SegBox(Vector2 a, Vector2 d, Vector2 c, Vector2 h)
+        {
+            float t0 = 0, t1 = 1;
+            for (int i = 0; i < 2; i++)
+            {
+                float p = i == 0 ? a.x : a.y, dd = i == 0 ? d.x : d.y, lo = (i == 0 ? c.x - h.x : c.y - h.y), hi = (i == 0 ? c.x + h.x : c.y + h.y);
+                if (System.Math.Abs(dd) < 1e-9f) { if (p < lo || p > hi) return -1; continue; }
+                float u = (lo - p) / dd, v = (hi - p) / dd;
+                t0 = System.Math.Max(t0, System.Math.Min(u, v));
+                t1 = System.Math.Min(t1, System.Math.Max(u, v));
+                if (t0 > t1) return -1;
+            }
+            return t0;
+        }
+
+        static float SegCircle(Vector2 a, Vector2 d, Vector2 c, float r)
+        {
+            float fx = a.x - c.x, fy = a.y - c.y, A = d.x * d.x + d.y * d.y, B = 2 * (fx * d.x + fy * d.y), C = fx * fx + fy * fy - r * r;
+            if (C <= 0) return 0;
+            float disc = B * B - 4 * A * C;
+            if (A == 0 || disc < 0) return -1;
+            float t = (-B - (float)System.Math.Sqrt(disc)) / (2 * A);
+            return t >= 0 && t <= 1 ? t : -1;
+        }
+
+        // One physics step: move bodies, then send trigger/collision messages for changed contacts.
+        internal static void Simulate()
+        {
+            foreach (var g in World.objects.ToArray())
+                if (g.activeInHierarchy)
+                    foreach (var rb in g.comps.OfType<Rigidbody2D>())
+                        g.tr.position = g.tr.position + (Vector3)(rb.velocity * Time.fixedDeltaTime);
+            var cols = Live();
+            var now = new Dictionary<(Collider2D, Collider2D), bool>();
+            var order = new List<(Collider2D, Collider2D)>();
+            for (int i = 0; i < cols.Count; i++)
+            {
+                var ra = cols[i].Body;
+                for (int j = i + 1; j < cols.Count; j++)
+                {
+                    var rb = cols[j].Body;
+                    if ((object)ra == null && (object)rb == null || (object)ra == rb) continue;
+                    var k = Key(cols[i], cols[j]);
+                    if (ignored.Contains(k) || !Overlap(cols[i].Shape(out var c, out var h), c, h, cols[j])) continue;
+                    now[k] = cols[i].isTrigger || cols[j].isTrigger;
+                    order.Add(k);
+                }
+            }
+            var old = contacts;
+            contacts = now;
+            foreach (var k in order)
+            {
+                bool trig = now[k], stay = old.TryGetValue(k, out var was) && was == trig;
+                if (trig) Both(k, stay ? "OnTriggerStay2D" : "OnTriggerEnter2D");
+                else if (!stay)
+                {
+                    Send(k.Item1, "OnCollisionEnter2D", new Collision2D { m_Collider = k.Item2, m_OtherCollider = k.Item1 });
+                    Send(k.Item2, "OnCollisionEnter2D", new Collision2D { m_Collider = k.Item1, m_OtherCollider = k.Item2 });
+                }
+            }
+            foreach (var kv in old) if (kv.Value && !now.ContainsKey(kv.Key)) Both(kv.Key, "OnTriggerExit2D");
+        }
+
+        static void Both((Collider2D a, Collider2D b) k, string msg)
+        {
+            Send(k.a, msg, k.b);
+            Send(k.b, msg, k.a);
+        }
+
+        static void Send(Collider2D self, string msg, object arg)
+        {
+            if (self.gameObject.destroyed) return;
+            foreach (var m in self.gameObject.comps.OfType<MonoBehaviour>().ToArray())
+                if (m.awake && !m.destroyed) World.Call(m, msg, arg);
+        }
+
+        internal static void Reset()
+        {
+            ignored.Clear();
+            contacts.Clear();
+        }
+    }
+}
+
+namespace UnityEngine.Tilemaps
+{
+    public sealed class TilemapCollider2D : Collider2D { }
+}
