@@ -51,7 +51,7 @@ public class FallThroughPlatforms : MonoBehaviour
   void Update()
   {
     // Character fall through
-    if (moveScript._currentPlayerState == MovePlayer.PlayerState.grounded && moveScript.controllable)
+    if (moveScript.IsOnGround && moveScript.controllable)
     {
       // Dropping is only checked while grounded, so the input cannot restart the coroutine in
       // mid-air.

@@ -172,7 +172,7 @@ public class MovePlayer : MonoBehaviour
     public Vector2 GetMoveDir()
     {
         Vector2 dir;
-        if (controller.myController == ConnectControllers.ControllerList.keyboard ||
+        if (controller.myController == ConnectControllers.ControllerList.keyboard1 ||
             controller.myController == ConnectControllers.ControllerList.keyboard2)
         {
             dir = new Vector2(horizontalAxisValue, Input.GetAxis("Vertical"));
@@ -462,7 +462,7 @@ public class MovePlayer : MonoBehaviour
         }
 
         // Alternate drop-through is decided only for gamepads, so keyboards keep the last value.
-        if (controller.myController != ConnectControllers.ControllerList.keyboard &&
+        if (controller.myController != ConnectControllers.ControllerList.keyboard1 &&
             controller.myController != ConnectControllers.ControllerList.keyboard2)
         {
             // This is set when the alternate stick points down and outweighs the primary one.

@@ -74,7 +74,7 @@ public class OneFishShrine : ChallengeListener
             MovePlayer playerMovement = collision.GetComponent<MovePlayer>();
             pondScript = collision.GetComponent<GetFishAtPond>();
 
-            if (playerMovement._currentPlayerState == PlayerStateManager.State.idle)
+            if (playerMovement._currentPlayerState == MovePlayer.PlayerState.normal)
             {
                 // The prompt shows only when a fish is waiting and the player is not holding one.
                 if (SpecialFishIsOnShrine && !imageScript.ImageIsOn && !hasFishScript.playerHasFish)
@@ -91,7 +91,7 @@ public class OneFishShrine : ChallengeListener
                 shrinePlaceButton = playerMovement.controller.interactButtonName;
                 playerIsInRange = true;
             }
-            if (playerMovement._currentPlayerState != PlayerStateManager.State.idle)
+            if (playerMovement._currentPlayerState != MovePlayer.PlayerState.normal)
             {
                 imageScript.TurnInteractImageOff();
             }
@@ -127,7 +127,7 @@ public class OneFishShrine : ChallengeListener
     private void CheckIfInteractWithShrine(Collider2D collision)
     {
         MovePlayer playerMovement = collision.GetComponent<MovePlayer>();
-        if (Input.GetButtonDown(shrinePlaceButton) && playerMovement._currentPlayerState == PlayerStateManager.State.idle)
+        if (Input.GetButtonDown(shrinePlaceButton) && playerMovement._currentPlayerState == MovePlayer.PlayerState.normal)
         {
             PlayerHasFishManager playerFishScript = collision.GetComponent<PlayerHasFishManager>();
             if (SpecialFishIsOnShrine && !hasFishScript.playerHasFish)

@@ -17,7 +17,8 @@ public class PlayerHasFishManager : MonoBehaviour
         pufferFish,
         icecreamFish,
         eel,
-        starFish
+        starFish,
+        none
     }
 
     //-----------NEW THROW STUFF------------/

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.Events;
 
 /// <summary>
-/// A team shrine turns a tinyFish into a random special fish that a teammate can then take.
+/// A team shrine turns a normal fish into a random special fish that a teammate can then take.
 /// </summary>
 public class ShrineDetectFish : MonoBehaviour
 {
@@ -74,10 +74,10 @@ public class ShrineDetectFish : MonoBehaviour
             iconScript = collision.GetComponentInChildren<ImageActive>();
             MovePlayer moveScript = collision.GetComponent<MovePlayer>();
             pondScript = collision.GetComponent<GetFishAtPond>();
-            if (moveScript.myTeam == shrineTeam && moveScript._currentPlayerState == PlayerStateManager.CurrentPlayerState.none)
+            if (SameTeam(moveScript) && moveScript._currentPlayerState == MovePlayer.PlayerState.normal)
             {
                 //if has frog then frog can go on to shrine.
-                if (hasFishScript.playerHasFish && hasFishScript.fishType == PlayerHasFishManager.Fish.tinyFish)
+                if (hasFishScript.playerHasFish && hasFishScript.fishType == PlayerHasFishManager.Fish.normal)
                 {
                     if (!iconScript.ImageIsOn)
                     {
@@ -105,14 +105,14 @@ public class ShrineDetectFish : MonoBehaviour
                 playerIsInRange = true;
             }
             //if not then you can't.
-            if (moveScript.myTeam == shrineTeam && moveScript._currentPlayerState != PlayerStateManager.CurrentPlayerState.none)
+            if (SameTeam(moveScript) && moveScript._currentPlayerState != MovePlayer.PlayerState.normal)
             {
                 iconScript.TurnInteractImageOff();
             }
         }
 
         //To give fish to a shrine with any player
-        if (collision.gameObject.tag == "Fish" && collision.gameObject.GetComponent<iFish>().fishType == PlayerHasFishManager.Fish.tinyFish && !SpecialFishIsOnShrine)
+        if (collision.gameObject.tag == "Fish" && collision.gameObject.GetComponent<iFish>().fishType == PlayerHasFishManager.Fish.normal && !SpecialFishIsOnShrine)
         {
             //to let the ground(gameObject) know it hit the fish.
             collision.GetComponent<iFish>().HasBeenScored = true;
@@ -160,11 +160,11 @@ public class ShrineDetectFish : MonoBehaviour
     private void CheckIfInteractWithShrine(Collider2D collision)
     {
         MovePlayer moveScript = collision.GetComponent<MovePlayer>();
-        if (Input.GetButtonDown(shrinePlaceButton) && SameTeam(moveScript) && moveScript._currentPlayerState == PlayerStateManager.CurrentPlayerState.none)
+        if (Input.GetButtonDown(shrinePlaceButton) && SameTeam(moveScript) && moveScript._currentPlayerState == MovePlayer.PlayerState.normal)
         {
             PlayerHasFishManager fishScript = collision.GetComponent<PlayerHasFishManager>();
             // justPickedUpFish stops the same press that picked the fish up from also placing it.
-            if (fishScript.fishType == PlayerHasFishManager.Fish.tinyFish && fishScript.playerHasFish && !SpecialFishIsOnShrine && !fishScript.justPickedUpFish)
+            if (fishScript.fishType == PlayerHasFishManager.Fish.normal && fishScript.playerHasFish && !SpecialFishIsOnShrine && !fishScript.justPickedUpFish)
             {
                 StartCoroutine(FishOnShrineCooldown());
                 collision.GetComponentInChildren<ImageActive>().TurnInteractImageOff();
@@ -181,7 +181,7 @@ public class ShrineDetectFish : MonoBehaviour
 
     }
     
-    public bool SameTeam(MovePlayer moveScript)
+    public virtual bool SameTeam(MovePlayer moveScript)
     {
         return moveScript.myTeam == shrineTeam;
     }

@@ -30,6 +30,9 @@ public class SinglePlayerLobbyManager : MonoBehaviour
     MovePlayer moveScript;
     int doorNumber;
     List<string> joinButtons = new List<string>();
+    // Shared with JoinScreen.
+    internal static readonly string[] joinButtonNames = { "XboxJump1", "XboxJump2", "XboxJump3", "XboxJump4",
+        "Ps4Jump1", "Ps4Jump2", "Ps4Jump3", "Ps4Jump4", "KeyboardJump1", "KeyboardJump2" };
 
     public List<Transform> playerSpawnPoints = new List<Transform>();
 
@@ -61,16 +64,7 @@ public class SinglePlayerLobbyManager : MonoBehaviour
         if (GlobalVars.playerControllers.Count < 1)
         {
             doorNumber = 0;
-            joinButtons.Add("XboxJump1");
-            joinButtons.Add("XboxJump2");
-            joinButtons.Add("XboxJump3");
-            joinButtons.Add("XboxJump4");
-            joinButtons.Add("Ps4Jump1");
-            joinButtons.Add("Ps4Jump2");
-            joinButtons.Add("Ps4Jump3");
-            joinButtons.Add("Ps4Jump4");
-            joinButtons.Add("KeyboardJump1");
-            joinButtons.Add("KeyboardJump2");
+            joinButtons.AddRange(joinButtonNames);
         }
         else
         {
@@ -96,7 +90,7 @@ public class SinglePlayerLobbyManager : MonoBehaviour
                         SpawnPlayer(joinButtons[i]);
                         // The spawned player is already set, so removing entries here only matters
                         // if another spawn path later checks joinButtons.
-                        RemoveOtherJoinOptionsForJoystick(joinButtons[i]);
+                        RemoveOtherJoinOptionsForJoystick(joinButtons, joinButtons[i]);
                     }
                 }
             }
@@ -122,7 +116,7 @@ public class SinglePlayerLobbyManager : MonoBehaviour
     /// Needs at least four animator controllers in playerAnimatorController, or indexing Cats
     /// throws.
     /// </summary>
-    private static void InitListOfChars()
+    internal static void InitListOfChars()
     {
         GlobalVars.cats.Add(new CatPlayer("P1", GlobalVars.Cats[0]));
         GlobalVars.cats.Add(new CatPlayer("P2", GlobalVars.Cats[1]));
@@ -130,7 +124,7 @@ public class SinglePlayerLobbyManager : MonoBehaviour
         GlobalVars.cats.Add(new CatPlayer("P4", GlobalVars.Cats[3]));
     }
 
-    bool JoystickIsAvailableToJoin(string joinName)
+    internal static bool JoystickIsAvailableToJoin(string joinName)
     {
         // The last character of the button name is the slot, e.g. "Ps4Jump3" gives joystick index
         // 2.
@@ -156,7 +150,7 @@ public class SinglePlayerLobbyManager : MonoBehaviour
         return true;
     }
 
-    void RemoveOtherJoinOptionsForJoystick(string joinName)
+    internal static void RemoveOtherJoinOptionsForJoystick(List<string> joinButtons, string joinName)
     {
         if (joinName.Contains("Keyboard"))
         {
