@@ -184,11 +184,13 @@ namespace UnityEngine
             foreach (var m in Scripts()) if (m.started && m.on) Call(m, message);
         }
 
+        // Scripts made during a Start are started in the same pass.
         internal static void Starts()
         {
-            foreach (var m in Scripts())
-                if (m.on && !m.started)
+            for (var due = Scripts().FindAll(m => m.on && !m.started); due.Count > 0; due = Scripts().FindAll(m => m.on && !m.started))
+                foreach (var m in due)
                 {
+                    if (!m.on || m.started) continue;
                     m.started = true;
                     if (Call(m, "Start") is IEnumerator e) m.StartCoroutine(e);
                 }
