@@ -94,6 +94,9 @@ namespace Example
 
         public static AudioClip Clip(string name) => new AudioClip { name = name };
 
+        // The project's one mixer asset, its exposed MusicVolume set by the options.
+        public static readonly UnityEngine.Audio.AudioMixer Mixer = new UnityEngine.Audio.AudioMixer { name = "MainMixer" };
+
         // One controller per character, shared by every scene, as the project's asset is.
         public static RuntimeAnimatorController Cat(string name)
         {

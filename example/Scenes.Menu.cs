@@ -1,7 +1,6 @@
 // The main menu: splash intro, menu panels, options, and the game-wide singletons.
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Audio;
 using UnityEngine.UI;
 
 namespace Example
@@ -85,7 +84,7 @@ namespace Example
                 .With("musicDisplayText", optionsPanel.Text("MusicText"))
                 .With("sfxDisplayText", optionsPanel.Text("SfxText"))
                 .With("toggle", fullScreen)
-                .With("audioMixer", new AudioMixer { name = "MainMixer" });
+                .With("audioMixer", Art.Mixer);
             optionsPanel.SetActive(false);
 
             // Made before the event system, so a key that skips the intro is also the menu's first submit.
