@@ -179,6 +179,7 @@ namespace Example
             }
             else if (kind == StageKind.Bomb)
             {
+                Pond(PondX, -1.5f, PondWidth);
                 GameObject boulder = Root("Boulder", 0, -1.5f).Tagged("Boulder", Layers.Bomb);
                 boulder.AddComponent<Rigidbody2D>().isKinematic = true;
                 boulder.Box(1.5f, 1.5f, false);
@@ -200,7 +201,7 @@ namespace Example
                     .With("targetLocations", new List<Transform>
                     {
                         targetRoot.Child("Location1", -2, -1.5f).transform,
-                        targetRoot.Child("Location2", 0, 0).transform,
+                        targetRoot.Child("Location2", 0, -1.5f).transform,
                         targetRoot.Child("Location3", 2, -1.5f).transform,
                     });
             }

@@ -72,8 +72,8 @@ public class BasketCatchFish : MonoBehaviour
 
     void Score(MovePlayer scoringPlayer, PlayerHasFishManager.Fish fishType)
     {
-        scoreScript.IncreaseScore(1, scoringPlayer, scoringPlayer.myTeam != basketTeam);
         FishScored?.Invoke((int)basketTeam);
+        scoreScript.IncreaseScore(1, scoringPlayer, scoringPlayer.myTeam != basketTeam);
         powerupController.Activate(basketTeam, fishType);
         particleSystem.Play();
         audioManager.PlaySound("ScoreSound");

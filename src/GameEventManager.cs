@@ -315,8 +315,8 @@ public class GameEventManager : MonoBehaviour
 
         // Free-for-all results report the winning team's enum value as an int instead of a colour
         // name.
-        if (GlobalVars.leftTeamWin) endMatchParameters.Add("winning_team", "blue");
-        else if (GlobalVars.rightTeamWin) endMatchParameters.Add("winning_team", "orange");
+        if (GlobalVars.leftTeamWin) endMatchParameters.Add("winning_team", "orange");
+        else if (GlobalVars.rightTeamWin) endMatchParameters.Add("winning_team", "blue");
         else if (GlobalVars.isFreeForAll) endMatchParameters.Add("winning_team", (int)GlobalVars.winningTeamFFA);
         else endMatchParameters.Add("winning_team", "N/A");
 

@@ -106,8 +106,10 @@ public class ScoreBoard : MonoBehaviour
         {
             StartCoroutine(ScoreEffects());
         }
-        if (Score >= MaxScore)
+        // The pair declares one win between them: whichever board declares marks both.
+        if (Score >= MaxScore && !winStateStarted)
         {
+            winStateStarted = PairedBoard.winStateStarted = true;
             Score = MaxScore;
 
             GlobalVars.startWinState = true;

@@ -254,6 +254,7 @@ namespace UnityEngine
                 foreach (var m in ms) if (m.on) { m.on = false; Call(m, "OnDisable"); }
                 foreach (var m in ms) if (m.awake) Call(m, "OnDestroy");
                 g.tr.p?.kids.Remove(g.tr);
+                Physics2D.Leave(nodes);
                 foreach (var n in nodes)
                 {
                     n.destroyed = true;

@@ -203,6 +203,8 @@ namespace UnityEngine
             contacts = now;
             foreach (var k in order)
             {
+                // A collider switched off by an earlier message of this step gets no more of them.
+                if (!On(k.Item1) || !On(k.Item2)) { contacts.Remove(k); continue; }
                 bool trig = now[k], stay = old.TryGetValue(k, out var was) && was == trig;
                 if (trig) Both(k, stay ? "OnTriggerStay2D" : "OnTriggerEnter2D");
                 else if (!stay)
@@ -213,6 +215,8 @@ namespace UnityEngine
             }
             foreach (var kv in old) if (kv.Value && !now.ContainsKey(kv.Key)) Both(kv.Key, "OnTriggerExit2D");
         }
+
+        static bool On(Collider2D c) => c.enabled && c.gameObject.activeInHierarchy;
 
         static void Both((Collider2D a, Collider2D b) k, string msg)
         {
@@ -225,6 +229,19 @@ namespace UnityEngine
             if (self.gameObject.destroyed) return;
             foreach (var m in self.gameObject.comps.OfType<MonoBehaviour>().ToArray())
                 if (m.awake && !m.destroyed) World.Call(m, msg, arg);
+        }
+
+        // A destroyed object's trigger contacts end as it goes, while it still counts as alive.
+        internal static void Leave(List<GameObject> nodes)
+        {
+            foreach (var k in contacts.Keys.ToArray())
+            {
+                bool a = nodes.Contains(k.Item1.gameObject), b = nodes.Contains(k.Item2.gameObject);
+                if (!a && !b) continue;
+                if (contacts[k] && !a) Send(k.Item1, "OnTriggerExit2D", k.Item2);
+                if (contacts[k] && !b) Send(k.Item2, "OnTriggerExit2D", k.Item1);
+                contacts.Remove(k);
+            }
         }
 
         internal static void Reset()
