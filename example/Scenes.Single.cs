@@ -1,9 +1,11 @@
-// The single-player scenes: the lobby with its challenge door, and one target challenge.
+// The single-player scenes: the lobby with its challenge doors, a target challenge, and a challenge
+// of parts played for score or for survival.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using Cinemachine;
+using ActionCode.ColorPalettes;
 
 namespace Example
 {
@@ -21,24 +23,13 @@ namespace Example
             CinemachineVirtualCamera follow = FollowCamera(cam);
             Floor();
             Pause();
+            Persistent<SceneTransitionController>(Prefabs.SceneTransition);
             Transform spawn = Points("SpawnPoint", -4, -1.5f)[0];
 
             GameObject doors = Root("Doors");
-            GameObject door = doors.Child("Door1", DoorX, -1.5f);
-            door.Box(2, 2, true);
-            GameObject details = door.Child("DetailPanel", 0, 2);
-            details.AddComponent<Canvas>();
-            details.AddComponent<Animator>();
-            SpriteRenderer placed = door.Child("PlacedTrophy", 0, 1).AddComponent<SpriteRenderer>();
-            door.AddComponent<ChallengeDoor>()
-                .With("challengeName", ChallengeTitle).With("sceneName_UseProperty", Challenge)
-                .With("detailPanelAnimator", details.GetComponent<Animator>())
-                .With("stageNameText", details.Text("StageName")).With("recordText", details.Text("Record"))
-                .With("trophyImages", new List<Image> { details.Image("Bronze"), details.Image("Silver"), details.Image("Gold") })
-                .With("unearnedTrophyColor", Color.black).With("placedTrophy", placed)
-                .With("trophySprites", new List<Sprite>(Art.Sprites("BronzeTrophy", "SilverTrophy", "GoldTrophy")))
-                .With("trophyParticles", new List<GameObject> { Prefabs.Particle("SilverSparkle"), Prefabs.Particle("GoldSparkle") })
-                .With("challengeType", ChallengeManager.ChallengeType.Target);
+            Door(doors, 1, DoorX, ChallengeTitle, Challenge, ChallengeManager.ChallengeType.Target);
+            Door(doors, 2, DoorX + 4, "Fish Basket", ScoreChallenge, ChallengeManager.ChallengeType.Score);
+            Door(doors, 3, DoorX + 8, "Sword Rain", SurvivalChallenge, ChallengeManager.ChallengeType.Survival);
 
             GameObject joinPanel = Root("JoinPanel");
             joinPanel.AddComponent<Canvas>();
@@ -54,8 +45,104 @@ namespace Example
                 .With("audioPrefab", Prefabs.AudioManager()).With("doorsParent", doors);
         }
 
+        static void Door(GameObject doors, int number, float x, string title, string scene, ChallengeManager.ChallengeType type)
+        {
+            GameObject door = doors.Child("Door" + number, x, -1.5f);
+            door.Box(2, 2, true);
+            GameObject details = door.Child("DetailPanel", 0, 2);
+            details.AddComponent<Canvas>();
+            details.AddComponent<Animator>();
+            SpriteRenderer placed = door.Child("PlacedTrophy", 0, 1).AddComponent<SpriteRenderer>();
+            door.AddComponent<ChallengeDoor>()
+                .With("challengeName", title).With("sceneName_UseProperty", scene)
+                .With("detailPanelAnimator", details.GetComponent<Animator>())
+                .With("stageNameText", details.Text("StageName")).With("recordText", details.Text("Record"))
+                .With("trophyImages", new List<Image> { details.Image("Bronze"), details.Image("Silver"), details.Image("Gold") })
+                .With("unearnedTrophyColor", Color.black).With("placedTrophy", placed)
+                .With("trophySprites", new List<Sprite>(Art.Sprites("BronzeTrophy", "SilverTrophy", "GoldTrophy")))
+                .With("trophyParticles", new List<GameObject> { Prefabs.Particle("SilverSparkle"), Prefabs.Particle("GoldSparkle") })
+                .With("challengeType", type);
+        }
+
         // Break the three targets as fast as possible; falling dies.
         static void BuildChallenge()
+        {
+            ChallengeManager manager = ChallengeBase(ChallengeManager.ChallengeType.Target, 1, 60, 30, 15,
+                out SinglePlayerCountdown countdown, out ChallengeTimer timer, out ChallengeScoreBoard score);
+            GameObject targetRoot = Root("Targets");
+            ChallengeTargetManager targets = targetRoot.AddComponent<ChallengeTargetManager>()
+                .With("targetPrefab", Prefabs.Target()).With("scoreBoard", score)
+                .With("targetLocations", new List<Transform>
+                {
+                    targetRoot.Child("Location1", -1, -1.5f).transform,
+                    targetRoot.Child("Location2", 2, -1.5f).transform,
+                    targetRoot.Child("Location3", 5, -1.5f).transform,
+                })
+                .With("activationChallenge", countdown).With("deactivationChallenges", new List<Challenge>());
+            timer.With("activationChallenge", countdown).With("deactivationChallenges", new List<Challenge> { targets });
+            manager.With("endingChallenges", new List<Challenge> { targets, Root("DeathWatch").AddComponent<DeathWatch>() });
+        }
+
+        // Put fish in the basket (Score) or keep your health (Survival) until the goal or the end of
+        // the 30 s. A dummy holds the fish to steal; slapping the lever opens the gate before the
+        // basket and slides the obstacle away; sword fish fly at the height of a teleporting platform.
+        static void BuildPartsChallenge(ChallengeManager.ChallengeType type)
+        {
+            bool scoring = type == ChallengeManager.ChallengeType.Score;
+            ChallengeManager manager = ChallengeBase(type, scoring ? 2 : 3, scoring ? 1 : 25, scoring ? 2 : 50, scoring ? 3 : 100,
+                out SinglePlayerCountdown countdown, out ChallengeTimer timer, out ChallengeScoreBoard score);
+            timer.With("countingUp", false).With("maxTime", 30f).With("survival", true).With("activationChallenge", countdown);
+            score.With("activationChallenge", countdown);
+
+            GameObject lever = Root("Lever", -2, -1.5f);
+            lever.Box(1, 1, true);
+            lever.AddComponent<Animator>();
+            ChallengeLever flip = lever.AddComponent<ChallengeLever>();
+            GameObject gate = Solid("Gate", 6);
+            gate.AddComponent<ChallengeGate>().With("activationChallenge", flip)
+                .With("secondLocation", Points("GateOpen", 6, 2)[0]).With("additionalActivationChallenges", new List<Challenge>());
+            GameObject obstacle = Solid("Obstacle", 4);
+            obstacle.AddComponent<ParticleSystem>();
+            obstacle.AddComponent<Obstacle>().With("activationChallenge", countdown).With("deactivationChallenges", new List<Challenge> { flip })
+                .With("shouldMove", true).With("movementDirection", Vector3.up).With("movementDistance", 3f).With("movementTime", 0.5f);
+
+            GameObject basket = Root("Basket", 10, -1.5f);
+            basket.Box(2, 2, true);
+            basket.Particles("ScoreParticles");
+            basket.AddComponent<ChallengeBasket>().With("scoreScript", score).With("activationChallenge", countdown);
+            Root("FishSpawner", 8, 1.5f).AddComponent<FishSpawner>().With("activationChallenge", countdown)
+                .With("fishToSpawn", Prefabs.SwordFish()).With("timeBetweenSpawns", 4f).With("delayBeforeFirstSpawn", 2f)
+                .With("swordFishSpeed", 10f).With("fishDamage", 10);
+            Root("DummySpawner", 2, -1.5f).AddComponent<DummySpawner>().With("activationChallenge", countdown)
+                .With("dummyPrefab", Prefabs.Player()).With("dummyAnimatorController", Art.Cat("Nekuro"))
+                .With("nekuroPalette", new ColorPalette { name = "Nekuro" }).With("dummyPalette", new ColorPalette { name = "Dummy" })
+                .With("dummyState", PlayerStateManager.State.holdingFishIdle).With("dummyIcon", Art.Sprite("Dummy"));
+            GameObject platform = Root("TeleportingPlatform", 0, 1);
+            platform.AddComponent<SpriteRenderer>();
+            platform.Box(2, 0.5f, false);
+            platform.AddComponent<TeleportingObject>().With("activationChallenge", countdown)
+                .With("objectPositions", new List<Transform>(Points("PlatformPoints", 0, 1, 4, 2)))
+                .With("moveTimer", 2f).With("teleportParticles", Prefabs.Particle("TeleportParticles"));
+            GameObject goal = Root("Goal", 13, -1.5f);
+            goal.Box(1, 2, true);
+            Goal finish = goal.AddComponent<Goal>().With("activationChallenge", countdown);
+            DeathWatch death = Root("DeathWatch").AddComponent<DeathWatch>();
+            timer.With("deactivationChallenges", new List<Challenge> { finish, death });
+            manager.With("endingChallenges", new List<Challenge> { timer, finish, death });
+        }
+
+        static GameObject Solid(string name, float x)
+        {
+            GameObject go = Root(name, x, -1);
+            go.AddComponent<SpriteRenderer>();
+            go.Box(1, 2, false);
+            return go;
+        }
+
+        // What every challenge holds: camera, floor, pause, spawn point, death plane, the canvas with
+        // countdown, timer, score, interact prompt, live trophy and result panel, and the manager.
+        static ChallengeManager ChallengeBase(ChallengeManager.ChallengeType type, int door, float bronze, float silver, float gold,
+            out SinglePlayerCountdown countdown, out ChallengeTimer timer, out ChallengeScoreBoard score)
         {
             GameObject cam = Camera();
             CinemachineVirtualCamera follow = FollowCamera(cam);
@@ -71,9 +158,9 @@ namespace Example
             TextMeshProUGUI countText = ui.Text("CountDownText");
             countText.gameObject.AddComponent<AnimateCountdown>();
             countText.gameObject.SetActive(false);
-            SinglePlayerCountdown countdown = ui.Child("Countdown").AddComponent<SinglePlayerCountdown>().With("countDownText", countText);
-            ChallengeTimer timer = ui.Text("Timer").gameObject.AddComponent<ChallengeTimer>();
-            ChallengeScoreBoard score = ui.Text("Score").gameObject.AddComponent<ChallengeScoreBoard>().With("maxScore", 3);
+            countdown = ui.Child("Countdown").AddComponent<SinglePlayerCountdown>().With("countDownText", countText);
+            timer = ui.Text("Timer").gameObject.AddComponent<ChallengeTimer>();
+            score = ui.Text("Score").gameObject.AddComponent<ChallengeScoreBoard>().With("maxScore", 3);
             GameObject prompt = ui.Image("InteractPrompt").gameObject;
             prompt.Text("KeyName");
             prompt.AddComponent<ControlIndicator>()
@@ -98,22 +185,8 @@ namespace Example
             GameObject active = ui.Image("ActiveTrophy").gameObject;
             active.Text("ActiveTrophyText");
 
-            GameObject targetRoot = Root("Targets");
-            ChallengeTargetManager targets = targetRoot.AddComponent<ChallengeTargetManager>()
-                .With("targetPrefab", Prefabs.Target()).With("scoreBoard", score)
-                .With("targetLocations", new List<Transform>
-                {
-                    targetRoot.Child("Location1", -1, -1.5f).transform,
-                    targetRoot.Child("Location2", 2, -1.5f).transform,
-                    targetRoot.Child("Location3", 5, -1.5f).transform,
-                })
-                .With("activationChallenge", countdown).With("deactivationChallenges", new List<Challenge>());
-            timer.With("activationChallenge", countdown).With("deactivationChallenges", new List<Challenge> { targets });
-            DeathWatch death = Root("DeathWatch").AddComponent<DeathWatch>();
-
             ChallengeManager manager = Root("ChallengeManager").AddComponent<ChallengeManager>()
-                .With("endingChallenges", new List<Challenge> { targets, death })
-                .With("challengeType", ChallengeManager.ChallengeType.Target)
+                .With("challengeType", type)
                 .With("bestTimeTimer", timer).With("highScoreBoard", score)
                 .With("playerSpawnPoint", spawn).With("playerPrefab", Prefabs.Player())
                 .With("playerAnimatorControllers", Art.Cats())
@@ -122,13 +195,14 @@ namespace Example
                 .With("playerNumberSprite", Art.Sprite("P1"))
                 .With("movingCinemachineCameras", new List<CinemachineVirtualCamera> { follow })
                 .With("audioPrefab", Prefabs.AudioManager()).With("countdown", countdown)
-                .With("lobbySceneName", Lobby).With("lobbyDoorNumber", 1)
-                .With("trophyGoals", new List<float> { 60, 30, 15 })
+                .With("lobbySceneName", Lobby).With("lobbyDoorNumber", door)
+                .With("trophyGoals", new List<float> { bronze, silver, gold })
                 .With("trophySprites", new List<Sprite>(Art.Sprites("BronzeTrophy", "SilverTrophy", "GoldTrophy")))
                 .With("resultPanel", result).With("resultTrophyPanel", trophy).With("nextResultPanel", next)
                 .With("nextResultText", nextText).With("activeTrophyPanel", active).With("newRecordBombs", bombs);
             result.Button("RetryButton", manager.RetryButton);
             result.Button("QuitButton", manager.QuitButton);
+            return manager;
         }
     }
 }

@@ -13,7 +13,8 @@ namespace Example
     {
         public const string MainMenu = "MainMenu", Join = "JoinScene", LevelSelect = "LevelSelect", Stage = "Stage1",
             BombStage = "BombStage", EventStage = "EventStage", FfaStage = "FFAStage", SuddenDeath = "SuddenDeathLevel",
-            Lobby = "SinglePlayerLobby", Challenge = "Challenge1";
+            Lobby = "SinglePlayerLobby", Challenge = "Challenge1",
+            ScoreChallenge = "Challenge2", SurvivalChallenge = "Challenge3";
 
         // Build order, which GameEventManager's scene indices follow.
         public static void RegisterAll()
@@ -28,6 +29,8 @@ namespace Example
             Add(SuddenDeath, () => BuildStage(StageKind.SuddenDeath));
             Add(Lobby, BuildLobby);
             Add(Challenge, BuildChallenge);
+            Add(ScoreChallenge, () => BuildPartsChallenge(ChallengeManager.ChallengeType.Score));
+            Add(SurvivalChallenge, () => BuildPartsChallenge(ChallengeManager.ChallengeType.Survival));
         }
 
         public const int JoinIndex = 1, FirstLevelIndex = 3, LobbyIndex = 8;
