@@ -141,7 +141,6 @@ namespace Example
                     board.SetActive(false);
                     GameObject basket = Root(team + "Basket", blue ? 8.5f : -8.5f, -1.5f).Tagged("Basket");
                     basket.Box(1.5f, 1.5f, true);
-                    basket.Particles("ScoreParticles");
                     BasketCatchFish catcher = basket.AddComponent<BasketCatchFish>();
                     catcher.basketTeam = team;
                     catcher.scoreScript = board.AddComponent<ScoreBoard>();

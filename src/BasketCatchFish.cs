@@ -12,8 +12,6 @@ public class BasketCatchFish : MonoBehaviour
     public MovePlayer.Team basketTeam;
     public ScoreBoard scoreScript;
 
-    ParticleSystem particleSystem;
-    AudioManager audioManager;
     PowerupController powerupController;
 
     bool playerIsCloseToBasket;
@@ -21,8 +19,6 @@ public class BasketCatchFish : MonoBehaviour
 
     void Start()
     {
-        audioManager = AudioManager.instance;
-        particleSystem = GetComponentInChildren<ParticleSystem>();
         powerupController = GameObject.FindGameObjectWithTag("PowerupController").GetComponent<PowerupController>();
     }
 
@@ -34,7 +30,6 @@ public class BasketCatchFish : MonoBehaviour
             if (dropFish.playerHasFish && Input.GetButtonDown(player.GetComponent<MovePlayer>().controller.interactButtonName))
             {
                 dropFish.playerHasFish = false;
-                player.GetComponentInChildren<ImageActive>().TurnInteractImageOff();
                 Score(player.GetComponent<MovePlayer>(), dropFish.fishType);
             }
         }
@@ -44,10 +39,6 @@ public class BasketCatchFish : MonoBehaviour
     {
         if (collision.gameObject.CompareTag("Player") && collision.GetComponent<MovePlayer>().myTeam == basketTeam)
         {
-            if (collision.GetComponent<PlayerHasFishManager>().playerHasFish)
-            {
-                collision.GetComponentInChildren<ImageActive>().TurnInteractImageOn();
-            }
             playerIsCloseToBasket = true;
             player = collision.gameObject;
         }
@@ -65,7 +56,6 @@ public class BasketCatchFish : MonoBehaviour
     {
         if (collision.gameObject == player)
         {
-            collision.GetComponentInChildren<ImageActive>().TurnInteractImageOff();
             playerIsCloseToBasket = false;
         }
     }
@@ -75,7 +65,5 @@ public class BasketCatchFish : MonoBehaviour
         scoreScript.IncreaseScore(1, scoringPlayer, scoringPlayer.myTeam != basketTeam);
         FishScored?.Invoke((int)basketTeam);
         powerupController.Activate(basketTeam, fishType);
-        particleSystem.Play();
-        audioManager.PlaySound("ScoreSound");
     }
 }

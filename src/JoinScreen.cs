@@ -34,9 +34,7 @@ public class JoinScreen : MonoBehaviour
     {
         for (int i = 0; i < joinButtons.Count; i++)
         {
-            // One slot per spawn point.
-            if (Input.GetButtonDown(joinButtons[i]) && GlobalVars.numOfControllers < playerSpawnPoints.Length &&
-                SinglePlayerLobbyManager.JoystickIsAvailableToJoin(joinButtons[i]))
+            if (Input.GetButtonDown(joinButtons[i]) && SinglePlayerLobbyManager.JoystickIsAvailableToJoin(joinButtons[i]))
             {
                 SpawnPlayer(joinButtons[i]);
                 SinglePlayerLobbyManager.RemoveOtherJoinOptionsForJoystick(joinButtons, joinButtons[i]);
