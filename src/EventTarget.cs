@@ -56,11 +56,6 @@ public class EventTarget : MonoBehaviour
 
     public void DestroyTarget(MovePlayer playerWhoBroke)
     {
-        // Each of a fish's colliders can meet the target in the same step; it breaks once.
-        if (!GetComponent<Collider2D>().enabled)
-        {
-            return;
-        }
         int rand = UnityEngine.Random.Range(0, targetBreakSoundCount);
         GetComponent<SpriteRenderer>().enabled = false;
         GetComponent<Collider2D>().enabled = false;

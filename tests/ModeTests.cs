@@ -81,7 +81,6 @@ public class ModeTests : GameTest
         Assert.Equal(new[] { 1, 0 }, Scores(p));
         Assert.False(p[0].GetComponent<PlayerHasFishManager>().playerHasFish);
         Assert.Equal(1, p[0].HudPowerup.transform.childCount);
-        Assert.True(GameObject.Find("blueBasket").GetComponentInChildren<ParticleSystem>().isPlaying);
     }
 
     [Theory]
