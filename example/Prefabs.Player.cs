@@ -150,7 +150,7 @@ namespace Example
         {
             float timer = (float)animationTimer.GetValue(slap);
             int scratches = animator.TriggerCount("Attack"), emptyThrows = animator.TriggerCount("EmptyThrow");
-            if (timer > lastTimer)
+            if (timer > lastTimer && timer > 0)
             {
                 GameObject box = scratches > lastScratch ? scratchBox : emptyThrows > lastEmptyThrow ? null : BoxFor(animator.LastPlayed);
                 if (box != null)

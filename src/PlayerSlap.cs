@@ -150,6 +150,7 @@ public class PlayerSlap : MonoBehaviour
                     Slap();
                 else
                     Scratch();
+                inputMemory = 0;
             }
             else if(move._currentPlayerState == MovePlayer.PlayerState.stunned && activeBurstCount > 0)
             {
@@ -157,6 +158,7 @@ public class PlayerSlap : MonoBehaviour
                 StartCoroutine(DoBurstAttack());
                 activeBurstCount--;
                 health.RecoveryReset();
+                inputMemory = 0;
             }
         }
         
