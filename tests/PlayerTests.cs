@@ -216,6 +216,22 @@ public class PlayerTests : GameTest
         Assert.Equal(new[] { 1, 1, 1 }, landed);
     }
 
+    // An eel charged while aiming with the stick launches the player, hurting the rival it passes.
+    [Fact]
+    public void EelLaunchHitsTheRivalOnItsPath()
+    {
+        MovePlayer[] p = Match();
+        Hold(p[0], Kind.eel);
+        Face(p[0], -1, p[1]);
+        p[1].transform.position += new Vector3(-1, 0);
+        Input.SetButton("KeyboardSlap1", true);
+        Axis(p[0], -1, 1.2f);
+        Input.SetButton("KeyboardSlap1", false);
+        Engine.Run(0.2f);
+        Assert.Equal((90, MovePlayer.PlayerState.stunned), (Health(p[1]), p[1]._currentPlayerState));
+        Assert.True(p[0].transform.position.x < p[1].transform.position.x);
+    }
+
     [Theory]
     [InlineData(Kind.normal, "KoiSlap")]
     [InlineData(Kind.swordFish, "SwordSlap")]
