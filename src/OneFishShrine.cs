@@ -17,6 +17,7 @@ public class OneFishShrine : ChallengeListener
 
     [SerializeField]
     PlayerHasFishManager.Fish fishTypeOnShrine;
+    PlayerHasFishManager.Fish activeFishType;
     [SerializeField]
     float fishCheckTimer = 5f;
     float minSliderValue = 5f;
@@ -139,11 +140,11 @@ public class OneFishShrine : ChallengeListener
     }
 
     /// <summary>
-    /// Gives fishTypeOnShrine to the given player and starts the respawn wait from now.
+    /// Gives the offered fish to the given player and starts the respawn wait from now.
     /// </summary>
     public void GivethOneFish(PlayerHasFishManager fishScript)
     {
-        fishScript.fishType = fishTypeOnShrine;
+        fishScript.fishType = activeFishType;
         fishScript.playerHasFish = true;
         SpecialFishIsOnShrine = false;
         animator.SetBool("FishOnShrine", false);
@@ -154,7 +155,7 @@ public class OneFishShrine : ChallengeListener
     IEnumerator FishOnShrineCooldown()
     {
         yield return new WaitForEndOfFrame(); // we need a bit of a framerate gap before we re-spawn
-        PlayerHasFishManager.Fish activeFishType = fishTypeOnShrine;
+        activeFishType = fishTypeOnShrine;
         if(activeFishType == PlayerHasFishManager.Fish.none) // No fish set, so pick one at random
         {
             activeFishType = GetRandomFishType();
