@@ -72,8 +72,9 @@ public class PowerupController : MonoBehaviour
                         manager.ActivePowerups.Remove(powerup);
                         manager.HudPowerup.RemovePowerup(powerup.sprite);
                         // End runs once per expiry, even when the powerup was stacked several
-                        // times, and acts on whatever PlayersToAffect held from the last
-                        // activation.
+                        // times.
+                        actions.PlayersToAffect.Clear();
+                        actions.PlayersToAffect.Add(manager.Player);
                         powerup.End();
                     }
                 }
@@ -94,17 +95,15 @@ public class PowerupController : MonoBehaviour
 
     public void ActivatePowerupForTeam(Powerup powerup, MovePlayer.Team team)
     {
-        // Cleared first so the start action below only reaches the players chosen in this call.
-        actions.PlayersToAffect.Clear();
         foreach (PowerupManager manager in managers)
         {
             if (manager.Team == team)
             {
+                // Cleared for each teammate so the start action below only reaches that player.
+                actions.PlayersToAffect.Clear();
                 if (!manager.ActivePowerups.ContainsKey(powerup))
                 {
                     actions.PlayersToAffect.Add(manager.Player);
-                    // Start is called inside the loop, so with two teammates the first player gets
-                    // the effect twice and the second once.
                     powerup.Start();
                     manager.ActivePowerups.Add(powerup, powerup.duration);
                     manager.HudPowerup.AddPowerup(powerup.sprite);
