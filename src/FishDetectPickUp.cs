@@ -32,7 +32,8 @@ public class FishDetectPickUp : MonoBehaviour
 
     private void OnTriggerEnter2D(Collider2D collision)
     {
-        if (collision.gameObject.CompareTag("Player"))
+        // A challenge's dummy is tagged Player too, but has no controller to press interact with.
+        if (collision.gameObject.CompareTag("Player") && collision.GetComponent<MovePlayer>().controller != null)
         {
             playersInRange.Add(collision.GetComponent<MovePlayer>());
         }
