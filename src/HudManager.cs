@@ -19,9 +19,7 @@ public class HUDManager : MonoBehaviour
             for (int i = 0; i < GlobalVars.players.Count; i++)
             {
                 hudInstance = Instantiate(hudObject, transform);
-                // GetComponentsInChildren searches under this object, so children of earlier
-                // instances are visited again each pass and get the later portrait.
-                hudChildObjects = GetComponentsInChildren<GameObject>();
+                hudChildObjects = System.Array.ConvertAll(hudInstance.GetComponentsInChildren<Transform>(), t => t.gameObject);
                 foreach (GameObject child in hudChildObjects)
                 {
 
