@@ -19,6 +19,8 @@ namespace Example
         static void BuildJoinScene()
         {
             Camera();
+            Persistent<AudioManager>(Prefabs.AudioManager);
+            Persistent<SceneTransitionController>(Prefabs.SceneTransition);
             Floor();
             Pause();
             Pond(PondX, -1.5f, PondWidth);
@@ -122,7 +124,8 @@ namespace Example
             hud.AddComponent<GridLayoutGroup>();
             Floor();
             Transform[] spawns = Points("SpawnPoints", SpawnXY);
-            GameObject deathPlane = Root("DeathPlane", 0, -9);
+            // Along the bottom edge of the view, where KeepPlayerOnScreen holds a falling player.
+            GameObject deathPlane = Root("DeathPlane", 0, -5.5f);
             deathPlane.Box(40, 2, true);
             deathPlane.AddComponent<DeathPlane>();
             deathPlane.AddComponent<KillTheFish>();
