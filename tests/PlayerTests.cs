@@ -440,8 +440,8 @@ public class PlayerTests : GameTest
     public void TheDeathPlaneKillsAPlayerAndRemovesAFish()
     {
         MovePlayer p = Match()[1];
-        GameObject fish = Object.Instantiate(Prefabs.NormalFish(), new Vector3(2, -9), Quaternion.identity);
-        p.transform.position = new Vector3(0, -9);
+        GameObject fish = Object.Instantiate(Prefabs.NormalFish(), new Vector3(2, -5.5f), Quaternion.identity);
+        p.transform.position = new Vector3(0, -5.5f);
         Engine.Step();
         Engine.Step();
         Assert.Equal(0, Health(p));
