@@ -21,44 +21,19 @@ public class FishTests : GameTest
             Press("Submit");
         }
         Engine.Run(1);
-        foreach (float wait in new[] { 0.2f, 1 })
-        {
-            Press("KeyboardJump1");
-            Press("KeyboardJump2");
-            Engine.Run(wait);
-        }
+        JoinAndConfirm(2);
         Click(page);
         Press("KeyboardL1");
         Press("Submit");
         Engine.Run(0.3f);
         Press("Submit");
         Engine.Run(5);
-        MovePlayer[] players = UnityEngine.Object.FindObjectsOfType(typeof(MovePlayer)).Cast<MovePlayer>()
-            .OrderBy(p => p.controller.playerNum).ToArray();
+        MovePlayer[] players = Players();
         p1 = players[0];
         p2 = players[1];
     }
 
-    static void Click(string button) => GameObject.Find(button).GetComponent<Button>().onClick.Invoke();
-
-    static void Hold(string button, float seconds)
-    {
-        Input.SetButton(button, true);
-        Engine.Run(seconds);
-        Input.SetButton(button, false);
-        Engine.Step();
-    }
-
     static T Of<T>(MovePlayer p) where T : Component => p.GetComponentInChildren<T>();
-
-    static int Health(MovePlayer p) => Of<PlayerHealth>(p).GetHealthPercentage();
-
-    static void Give(MovePlayer p, FishKind kind)
-    {
-        PlayerHasFishManager fish = Of<PlayerHasFishManager>(p);
-        fish.fishType = kind;
-        fish.playerHasFish = true;
-    }
 
     // A tap of the player's horizontal axis turns it that way.
     static void Face(MovePlayer p, int dir)
@@ -100,7 +75,7 @@ public class FishTests : GameTest
         GetFishAtPond.PlayerCaughtFish += onCaught;
         try
         {
-            Hold("KeyboardInteract1", 2);
+            Hold(2, "KeyboardInteract1");
         }
         finally
         {
@@ -113,7 +88,7 @@ public class FishTests : GameTest
 
         Of<PlayerHealth>(p1).DecreaseHealth(50);
         Engine.Run(1);
-        Hold("KeyboardInteract1", 2);
+        Hold(2, "KeyboardInteract1");
         Assert.False(fish.playerHasFish);
         Assert.Equal(70, Health(p1));
         Assert.Contains(p1.HudPowerup.GetComponentsInChildren<Image>(), i => i.sprite != null && i.sprite.name == "normalBuff");
@@ -148,7 +123,7 @@ public class FishTests : GameTest
         Of<PlayerHealth>(p1).DecreaseHealth(damage);
         Engine.Run(1);
         Give(p1, kind);
-        Hold("KeyboardInteract1", 1.5f);
+        Hold(1.5f, "KeyboardInteract1");
         Assert.False(Of<PlayerHasFishManager>(p1).playerHasFish);
         Assert.Equal(health, Health(p1));
     }
@@ -261,7 +236,7 @@ public class FishTests : GameTest
         Match();
         Give(p1, FishKind.eel);
         PlayerSlap slap = Of<PlayerSlap>(p1);
-        Hold("KeyboardSlap1", charge);
+        Hold(charge, "KeyboardSlap1");
         Assert.True(slap.IsCurrentlyLaunching);
         int launches = 0;
         for (int i = 0; i < 3; i++)
@@ -384,11 +359,11 @@ public class FishTests : GameTest
             ? Of<PlayerHasFishManager>(p1).GetThrowMultiplier() : Of<PlayerSlap>(p1).activeBurstCount;
         Func<int> icons = () => p1.HudPowerup.GetComponentsInChildren<Image>().Count(i => i.sprite?.name == kind + "Buff");
         Give(p1, kind);
-        Hold("KeyboardInteract1", 1.5f);
+        Hold(1.5f, "KeyboardInteract1");
         Assert.Equal(once, buff(), 3);
         Engine.Run(2);
         Give(p1, kind);
-        Hold("KeyboardInteract1", 1.5f);
+        Hold(1.5f, "KeyboardInteract1");
         Assert.Equal(twice, buff(), 3);
         Assert.Equal(1, icons());
         Engine.Run(7);

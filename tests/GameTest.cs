@@ -1,8 +1,10 @@
 using System;
 using System.IO;
+using System.Linq;
 using Example;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 /// <summary>
 /// Each test starts from an empty world with the example's scenes registered and the game's
@@ -57,4 +59,50 @@ public abstract class GameTest : IDisposable
         Input.SetButton(button, false);
         Engine.Step();
     }
+
+    /// <summary>Buttons held together for some seconds, then released for a frame.</summary>
+    protected static void Hold(float seconds, params string[] buttons)
+    {
+        foreach (string b in buttons)
+        {
+            Input.SetButton(b, true);
+        }
+        Engine.Run(seconds);
+        foreach (string b in buttons)
+        {
+            Input.SetButton(b, false);
+        }
+        Engine.Step();
+    }
+
+    protected static void Click(string button) => GameObject.Find(button).GetComponent<Button>().onClick.Invoke();
+
+    // The join screen's jump buttons: the two keyboard players, then pads three and four.
+    protected static readonly string[] JoinButtons = { "KeyboardJump1", "KeyboardJump2", "XboxJump3", "XboxJump4" };
+
+    /// <summary>On the join screen each player joins with its jump button, then confirms its cat with a second press.</summary>
+    protected static void JoinAndConfirm(int players)
+    {
+        foreach (float wait in new[] { 0.2f, 1 })
+        {
+            for (int i = 0; i < players; i++)
+            {
+                Press(JoinButtons[i]);
+            }
+            Engine.Run(wait);
+        }
+    }
+
+    /// <summary>The players in the world, by player number.</summary>
+    protected static MovePlayer[] Players() =>
+        ((MovePlayer[])UnityEngine.Object.FindObjectsOfType(typeof(MovePlayer))).OrderBy(p => p.controller.playerNum).ToArray();
+
+    protected static void Give(MovePlayer player, PlayerHasFishManager.Fish kind)
+    {
+        PlayerHasFishManager fish = player.GetComponent<PlayerHasFishManager>();
+        fish.playerHasFish = true;
+        fish.fishType = kind;
+    }
+
+    protected static int Health(MovePlayer p) => p.GetComponentInChildren<PlayerHealth>().GetHealthPercentage();
 }

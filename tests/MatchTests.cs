@@ -8,15 +8,11 @@ using Xunit;
 
 public class MatchTests : GameTest
 {
-    static readonly string[] JoinButtons = { "KeyboardJump1", "KeyboardJump2", "XboxJump3", "XboxJump4" };
     const string Xbox = "Controller (XBOX 360 For Windows)";
     const float Transition = 0.55f;
 
     static T Find<T>(string name) where T : Component =>
         ((T[])Object.FindObjectsOfType(typeof(T))).First(c => c.name == name);
-
-    static MovePlayer[] Players() =>
-        ((MovePlayer[])Object.FindObjectsOfType(typeof(MovePlayer))).OrderBy(p => p.controller.playerNum).ToArray();
 
     static string Scene => SceneManager.GetActiveScene().name;
 

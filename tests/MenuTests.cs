@@ -21,7 +21,7 @@ public class MenuTests : GameTest
 
     static string Shown(string text) => Get<TextMeshProUGUI>(text).text;
 
-    static AudioSource Click => AudioManager.instance.GetComponents<AudioSource>().First(s => s.clip.name == "ButtonClick");
+    static new AudioSource Click => AudioManager.instance.GetComponents<AudioSource>().First(s => s.clip.name == "ButtonClick");
 
     static float MusicDb => Art.Mixer.GetFloat("MusicVolume", out float db) ? db : float.NaN;
 

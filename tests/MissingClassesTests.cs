@@ -16,21 +16,12 @@ public class MissingClassesTests : GameTest
     static MovePlayer Player(int number) =>
         Object.FindObjectsOfType(typeof(MovePlayer)).Cast<MovePlayer>().First(p => p.controller.playerNum == number);
 
-    static void Click(string button) => GameObject.Find(button).GetComponent<Button>().onClick.Invoke();
-
     static void Walk(int player, float direction, float seconds)
     {
         Input.SetAxis("KeyboardHorizontal" + player, direction);
         Engine.Run(seconds);
         Input.SetAxis("KeyboardHorizontal" + player, 0);
         Engine.Step();
-    }
-
-    static void GiveFish(int player, PlayerHasFishManager.Fish kind)
-    {
-        PlayerHasFishManager fish = Player(player).GetComponent<PlayerHasFishManager>();
-        fish.playerHasFish = true;
-        fish.fishType = kind;
     }
 
     // The main menu with its intro skipped by a key.
@@ -53,12 +44,7 @@ public class MissingClassesTests : GameTest
         Menu();
         Find<MenuManager>().MultiPlayerButton();
         Engine.Run(1);
-        Press("KeyboardJump1");
-        Press("KeyboardJump2");
-        Engine.Run(0.2f);
-        Press("KeyboardJump1");
-        Press("KeyboardJump2");
-        Engine.Run(1);
+        JoinAndConfirm(2);
     }
 
     // Then one round of the level the page opens, through the level select, until the fight starts.
@@ -181,7 +167,7 @@ public class MissingClassesTests : GameTest
     public void AThrownFishIsPickedUpByInteractInItsTrigger()
     {
         Play(l => l.TeamButton());
-        GiveFish(1, PlayerHasFishManager.Fish.normal);
+        Give(Player(1), PlayerHasFishManager.Fish.normal);
         Press("KeyboardThrow1");
         PlayerHasFishManager fish = Player(1).GetComponent<PlayerHasFishManager>();
         FishDetectPickUp loose = Find<FishDetectPickUp>();
@@ -209,10 +195,10 @@ public class MissingClassesTests : GameTest
             Walk(1, 1, 0.7f);
             for (int i = 0; i < 2; i++)
             {
-                GiveFish(1, PlayerHasFishManager.Fish.normal);
+                Give(Player(1), PlayerHasFishManager.Fish.normal);
                 Press("KeyboardInteract1");
             }
-            GiveFish(1, PlayerHasFishManager.Fish.normal);
+            Give(Player(1), PlayerHasFishManager.Fish.normal);
             Press("KeyboardThrow1");
             Assert.Equal(new[] { 1, 1, 1 }, scored);
             ScoreBoard board = Player(1).Score;
@@ -239,7 +225,7 @@ public class MissingClassesTests : GameTest
         {
             Play(l => { l.TeamButton(); l.ScrollRightButton(); l.SelectFirstLevel(); });
             Walk(player, towards, 0.2f);
-            GiveFish(player, PlayerHasFishManager.Fish.normal);
+            Give(Player(player), PlayerHasFishManager.Fish.normal);
             Press("KeyboardSlap" + player);
             Assert.True(Find<BombEndGame>().isCooldown);
             Engine.Run(2);
@@ -258,7 +244,7 @@ public class MissingClassesTests : GameTest
     {
         Play(l => l.EventButton());
         Assert.Equal(3, Object.FindObjectsOfType(typeof(EventTarget)).Length);
-        GiveFish(2, PlayerHasFishManager.Fish.swordFish);
+        Give(Player(2), PlayerHasFishManager.Fish.swordFish);
         Press("KeyboardThrow2");
         Engine.Run(0.2f);
         int broken = 3 - Object.FindObjectsOfType(typeof(EventTarget)).Length;
@@ -272,7 +258,7 @@ public class MissingClassesTests : GameTest
         Play(l => l.FFAButton());
         FFAShrine shrine = Find<FFAShrine>();
         Walk(1, -1, 1f);
-        GiveFish(1, PlayerHasFishManager.Fish.normal);
+        Give(Player(1), PlayerHasFishManager.Fish.normal);
         Press("KeyboardInteract1");
         PlayerHasFishManager fish = Player(1).GetComponent<PlayerHasFishManager>();
         Assert.False(fish.playerHasFish);

@@ -19,11 +19,7 @@ public class ModeTests : GameTest
         Load(Scenes.MainMenu);
         Load(Scenes.Join);
         Input.SetJoystickNames("pad", "pad", "pad", "pad");
-        string[] joins = { "KeyboardJump1", "KeyboardJump2", "XboxJump3", "XboxJump4" };
-        for (int i = 0; i < players; i++) Press(joins[i]);
-        Engine.Run(0.2f);
-        for (int i = 0; i < players; i++) Press(joins[i]);
-        Engine.Run(1);
+        JoinAndConfirm(players);
         Click(page);
         if (party) Click("ScrollRightButton");
         Click("DecrementButton");
@@ -38,8 +34,6 @@ public class ModeTests : GameTest
         return GlobalVars.players.Select(p => p.GetComponent<MovePlayer>()).ToArray();
     }
 
-    static void Click(string button) => GameObject.Find(button).GetComponent<Button>().onClick.Invoke();
-
     // Walks a keyboard player (player two as well if its axis is held) and lets them come to rest.
     static void Walk(int player, float direction, float seconds)
     {
@@ -48,21 +42,6 @@ public class ModeTests : GameTest
         Input.SetAxis("KeyboardHorizontal1", 0);
         Input.SetAxis("KeyboardHorizontal2", 0);
         Engine.Run(0.3f);
-    }
-
-    static void Hold(float seconds, params string[] buttons)
-    {
-        foreach (string b in buttons) Input.SetButton(b, true);
-        Engine.Run(seconds);
-        foreach (string b in buttons) Input.SetButton(b, false);
-        Engine.Step();
-    }
-
-    static void Give(MovePlayer player, Kind type)
-    {
-        PlayerHasFishManager fish = player.GetComponent<PlayerHasFishManager>();
-        fish.playerHasFish = true;
-        fish.fishType = type;
     }
 
     static int[] Scores(MovePlayer[] players) => players.Select(p => p.Score.Score).ToArray();

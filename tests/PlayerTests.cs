@@ -26,7 +26,7 @@ public class PlayerTests : GameTest
         Wait(1);
         Object.FindObjectOfType<RoundManager>().StartNewRound(scene);
         Wait(5);
-        return Object.FindObjectsOfType(typeof(MovePlayer)).Cast<MovePlayer>().OrderBy(p => p.controller.playerNum).ToArray();
+        return Players();
     }
 
     static void Wait(float seconds)
@@ -35,13 +35,6 @@ public class PlayerTests : GameTest
         {
             Engine.Step(0.1f);
         }
-    }
-
-    static void Hold(MovePlayer p, Kind fish)
-    {
-        PlayerHasFishManager f = p.GetComponent<PlayerHasFishManager>();
-        f.playerHasFish = true;
-        f.fishType = fish;
     }
 
     // A tap of the stick turns the player to a side; then the rival is set just in front of it.
@@ -64,7 +57,6 @@ public class PlayerTests : GameTest
         Input.SetAxis(p.controller.horizontalAxisName, 0);
     }
 
-    static int Health(MovePlayer p) => p.GetComponentInChildren<PlayerHealth>().GetHealthPercentage();
     static Vector2 Velocity(MovePlayer p) => p.GetComponent<Rigidbody2D>().velocity;
     static Animator Anim(MovePlayer p) => p.GetComponent<Animator>();
     static bool HasFish(MovePlayer p) => p.GetComponent<PlayerHasFishManager>().playerHasFish;
@@ -198,7 +190,7 @@ public class PlayerTests : GameTest
         List<int> landed = new List<int>();
         System.Action<int> onLanded = landed.Add;
         HitBoxKnockBack.PlayerAttackLanded += onLanded;
-        Hold(p[0], Kind.normal);
+        Give(p[0], Kind.normal);
         Face(p[0], -1, p[1]);
         float x = p[0].transform.position.x;
 
@@ -221,7 +213,7 @@ public class PlayerTests : GameTest
     public void EelLaunchHitsTheRivalOnItsPath()
     {
         MovePlayer[] p = Match();
-        Hold(p[0], Kind.eel);
+        Give(p[0], Kind.eel);
         Face(p[0], -1, p[1]);
         p[1].transform.position += new Vector3(-1, 0);
         Input.SetButton("KeyboardSlap1", true);
@@ -238,7 +230,7 @@ public class PlayerTests : GameTest
     public void CombosAdvanceWithinTheComboTimeAndWrap(Kind fish, string clip)
     {
         MovePlayer p = Match()[0];
-        Hold(p, fish);
+        Give(p, fish);
         List<string> played = new List<string>();
         foreach (float pause in new[] { 0.6f, 0.6f, 0.6f, 0.6f, 3.2f, 0.6f })
         {
@@ -253,13 +245,13 @@ public class PlayerTests : GameTest
     public void SlapsLeaveATeammateAndAnArmouredRivalUnhurt()
     {
         MovePlayer[] p = Match(Scenes.Stage, 4);
-        Hold(p[0], Kind.normal);
+        Give(p[0], Kind.normal);
         Face(p[0], 1, p[3]);
         Press("KeyboardSlap1");
         Assert.Equal(100, Health(p[3]));
 
         p[3].transform.position = new Vector3(8, -1.5f);
-        Hold(p[1], Kind.icecreamFish);
+        Give(p[1], Kind.icecreamFish);
         Press("KeyboardSlap2");
         IceBlockManager ice = p[1].GetComponentInChildren<IceBlockManager>();
         Assert.Equal(3, ice.IceBlocksCreated.Count);
@@ -276,7 +268,7 @@ public class PlayerTests : GameTest
     public void ParryOrBurstCountersTheAttacker(bool parry, string clip, int rivalHealth)
     {
         MovePlayer[] p = Match();
-        Hold(p[0], Kind.normal);
+        Give(p[0], Kind.normal);
         Face(p[0], -1, p[1]);
         if (parry)
         {
@@ -307,7 +299,7 @@ public class PlayerTests : GameTest
         List<int> stole = new List<int>();
         System.Action<int> onStole = stole.Add;
         UnarmedAttackDetect.PlayerStoleFish += onStole;
-        Hold(p[1], Kind.swordFish);
+        Give(p[1], Kind.swordFish);
         Face(p[0], -1, p[1]);
         Press("KeyboardSlap1");
         UnarmedAttackDetect.PlayerStoleFish -= onStole;
@@ -328,7 +320,7 @@ public class PlayerTests : GameTest
         Transform thing = target == "NormalFish" ? Object.Instantiate(Prefabs.NormalFish()).transform : GameObject.Find(target).transform;
         if (target == "blueShrine")
         {
-            Hold(p, Kind.normal);
+            Give(p, Kind.normal);
             p.transform.position = thing.position;
             Engine.Step();
             Press("KeyboardInteract1");
@@ -353,7 +345,7 @@ public class PlayerTests : GameTest
     public void AHitTakesHealthShowsTheBarsAndStuns()
     {
         MovePlayer[] p = Match();
-        Hold(p[0], Kind.normal);
+        Give(p[0], Kind.normal);
         Face(p[0], -1, p[1]);
         Image[] bars = p[1].GetComponentsInChildren<Image>().Where(i => i.transform.parent.name == "HealthBar").ToArray();
         Image[] hud = p[1].GetComponentInChildren<PlayerHealth>().HudHealthScript.GetComponentsInChildren<Image>();
@@ -392,7 +384,7 @@ public class PlayerTests : GameTest
         List<int> kos = new List<int>();
         System.Action<int> onKo = kos.Add;
         PlayerKnockBack.KnockedOut += onKo;
-        Hold(p[0], suddenDeath ? Kind.swordFish : Kind.normal);
+        Give(p[0], suddenDeath ? Kind.swordFish : Kind.normal);
         Face(p[0], -1, p[1]);
         p[1].GetComponentInChildren<PlayerHealth>().SetSerialized("currentHealth", 10);
         Press("KeyboardSlap1");

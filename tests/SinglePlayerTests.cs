@@ -55,9 +55,9 @@ public class SinglePlayerTests : GameTest
         Engine.Run(0.5f);
     }
 
-    static void Click(string button)
+    static void ClickAndWait(string button)
     {
-        GameObject.Find(button).GetComponent<Button>().onClick.Invoke();
+        Click(button);
         Engine.Run(0.6f);
     }
 
@@ -96,12 +96,12 @@ public class SinglePlayerTests : GameTest
         float time = Records[Scenes.Challenge];
         Assert.True(File.Exists(RecordsFile));
 
-        Click("RetryButton");
+        ClickAndWait("RetryButton");
         Engine.Run(1.6f);
         At(0, -9);
         Assert.Equal("Challenge Failed...", Text("ResultText"));
 
-        Click("QuitButton");
+        ClickAndWait("QuitButton");
         Engine.Step();
         Assert.Equal(Scenes.Lobby, SceneManager.GetActiveScene().name);
         Assert.Equal(new Vector3(Door(Scenes.Challenge).transform.position.x, -1.5f, 0), Player.transform.position);
