@@ -94,28 +94,23 @@ namespace Example
         // The challenge target; the manager sets its collider's trigger flag.
         public static GameObject Target()
         {
-            GameObject t = Breakable("Target");
-            t.AddComponent<Target>().With("fishLayer", Layers.Fish).With("playerHitboxLayer", Layers.PlayerHitbox)
-                .With("targetSprites", new List<Sprite> { Art.Sprite("TargetA"), Art.Sprite("TargetB") })
-                .With("particlePrefab", Particle("TargetBreakParticles"));
-            return t;
+            return Breakable<Target>("Target");
         }
 
         // The event levels' target, which credits whoever breaks it.
         public static GameObject EventTarget()
         {
-            GameObject t = Breakable("EventTarget");
-            t.AddComponent<EventTarget>().With("fishLayer", Layers.Fish).With("playerHitboxLayer", Layers.PlayerHitbox)
-                .With("targetSprites", new List<Sprite> { Art.Sprite("TargetA"), Art.Sprite("TargetB") })
-                .With("particlePrefab", Particle("TargetBreakParticles"));
-            return t;
+            return Breakable<EventTarget>("EventTarget");
         }
 
-        static GameObject Breakable(string name)
+        static GameObject Breakable<T>(string name) where T : MonoBehaviour
         {
             GameObject t = GameObject.Prefab(name).Tagged("Target", Layers.Target);
             t.AddComponent<SpriteRenderer>();
             t.Box(1, 1, true);
+            t.AddComponent<T>().With("fishLayer", Layers.Fish).With("playerHitboxLayer", Layers.PlayerHitbox)
+                .With("targetSprites", new List<Sprite> { Art.Sprite("TargetA"), Art.Sprite("TargetB") })
+                .With("particlePrefab", Particle("TargetBreakParticles"));
             return t;
         }
 
