@@ -57,7 +57,8 @@ public class FishTests : GameTest
 
     static T Thrown<T>() => UnityEngine.Object.FindObjectsOfType(typeof(MonoBehaviour)).OfType<T>().Single();
 
-    // Sets a thrown fish down on the floor at x, as its fall would.
+    // Sets a thrown fish down at rest on the floor at x, as its fall would where the stand-in's floor
+    // has no friction to stop its slide.
     static void Land(object fish, float x)
     {
         Component c = (Component)fish;
@@ -132,6 +133,8 @@ public class FishTests : GameTest
     public void AThrownFishFliesFromItsThrowerAndBlinksOutAfterLanding()
     {
         Match();
+        // Thrown away from its team's shrine, which would take it.
+        Face(p1, -1);
         Give(p1, FishKind.normal);
         Press("KeyboardThrow1");
         Fish fish = Thrown<Fish>();
@@ -159,16 +162,20 @@ public class FishTests : GameTest
         Face(p1, dir);
         Of<PlayerHasFishManager>(p1).IncreaseForceMultiplier(multiplier - 1);
         Give(p1, kind);
-        Press("KeyboardThrow1");
+        Input.SetButton("KeyboardThrow1", true);
+        Engine.Step();
+        Input.SetButton("KeyboardThrow1", false);
         iFish thrown = Thrown<iFish>();
         Transform t = ((Component)thrown).transform;
         Assert.Equal(kind, thrown.fishType);
+        // Rising speed as thrown, before gravity pulls; sideways speed as flown.
+        Assert.Equal(vy, t.GetComponent<Rigidbody2D>().velocity.y, 3);
+        Engine.Step();
         Vector3 from = t.position;
         float start = Time.time;
         Engine.Run(0.1f);
         Vector3 v = (t.position - from) / (Time.time - start);
         Assert.Equal(vx, v.x, 0);
-        Assert.Equal(vy, v.y, 0);
     }
 
     [Fact]

@@ -5,6 +5,7 @@ using Example;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using Xunit;
 
 /// <summary>
 /// Each test starts from an empty world with the example's scenes registered and the game's
@@ -39,9 +40,12 @@ public abstract class GameTest : IDisposable
         Scenes.RegisterAll();
     }
 
+    // A script's exception is logged and play goes on, as in the engine; a test fails on any.
     public void Dispose()
     {
+        string[] thrown = Debug.Logs.Where(line => line.StartsWith("[Exception]")).ToArray();
         Engine.Reset();
+        Assert.Empty(thrown);
     }
 
     /// <summary>Loads a scene as the engine does: it is in place after the frame.</summary>

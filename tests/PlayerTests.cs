@@ -109,15 +109,18 @@ public class PlayerTests : GameTest
         Engine.Run(0.5f);
         Input.SetButton("KeyboardJump2", true);
         Engine.Run(0.1f);
-        Assert.Equal(15, Velocity(p).y);
+        float rising = Velocity(p).y;
+        Assert.InRange(rising, 10, 15);
         Assert.False(Anim(p).GetBool("Grounded"));
         Input.SetButton("KeyboardJump2", false);
         Engine.Run(0.05f);
-        Assert.Equal(3.75f, Velocity(p).y, 3);
+        Assert.InRange(Velocity(p).y, 0, rising / 4);
+        Engine.Run(1);
+        Assert.Equal((-1.5f, true), (p.transform.position.y, Anim(p).GetBool("Grounded")));
     }
 
-    // Off the ground (no gravity here, so the test lifts and lands the player): a press just after
-    // leaving the ground still jumps, and a press just before landing jumps on landing.
+    // Lifted to the top of the view, the player falls: a press just after leaving the ground still
+    // jumps, and a press just before it is set down on the floor jumps on landing.
     [Theory]
     [InlineData(false, 0.1f, true)]
     [InlineData(false, 0.3f, false)]
@@ -126,12 +129,12 @@ public class PlayerTests : GameTest
     public void JumpHasCoyoteTimeAndABufferedPress(bool pressBeforeLanding, float late, bool jumps)
     {
         MovePlayer p = Match()[1];
-        p.transform.position = new Vector3(-3, 0);
+        p.transform.position = new Vector3(-3, 5);
         if (pressBeforeLanding)
         {
-            Engine.Run(0.3f);
+            Engine.Run(0.2f);
             Press("KeyboardJump2");
-            Assert.Equal(0, Velocity(p).y);
+            Assert.True(Velocity(p).y < 0);
             Engine.Run(late);
             p.transform.position = new Vector3(-3, -1.5f);
         }
@@ -156,10 +159,10 @@ public class PlayerTests : GameTest
         Engine.Run(0.3f);
         body.velocity = Vector2.zero;
         Press("KeyboardR2");
-        Assert.Equal(Vector2.zero, body.velocity);
+        Assert.Equal(0, body.velocity.x);
 
-        p.transform.position = new Vector3(-3, -1.5f);
-        Engine.Run(0.1f);
+        Engine.Run(0.5f);
+        Assert.Equal(-1.5f, p.transform.position.y);
         Assert.False(p.hasDashed);
         Press("KeyboardR2");
         Assert.Equal(7.276f, body.velocity.y, 2);
@@ -181,6 +184,8 @@ public class PlayerTests : GameTest
 
         Axis(p, 1, 1.5f);
         Assert.Equal(8.39f, p.transform.position.x, 2);
+        // Dropped to the floor below.
+        Assert.Equal(-1.5f, p.transform.position.y);
     }
 
     [Fact]
@@ -355,7 +360,7 @@ public class PlayerTests : GameTest
         Assert.Equal(0.9f, hud[1].fillAmount, 3);
         Assert.Equal(MovePlayer.PlayerState.stunned, p[1]._currentPlayerState);
         Engine.Run(0.15f);
-        Assert.Equal(new Vector2(-1, 1), Velocity(p[1]));
+        Assert.Equal(-1, Velocity(p[1]).x);
 
         Engine.Run(1.5f);
         Assert.Equal(0.9f, bars[2].fillAmount, 0.02f);
@@ -414,8 +419,6 @@ public class PlayerTests : GameTest
         }
         SpriteRenderer sprite = p[1].GetComponent<SpriteRenderer>();
         Assert.Equal((new Vector3(-3, -1.5f), 100), (p[1].transform.position, Health(p[1])));
-        // Without gravity here the launch speed would carry on; the ground stops it.
-        p[1].GetComponent<Rigidbody2D>().velocity = Vector2.zero;
         Assert.True(p[1].GetComponentInChildren<PlayerHealth>().PlayerIsInvincible);
         HashSet<string> looks = new HashSet<string>();
         for (int i = 0; i < 12; i++, Engine.Step())

@@ -31,12 +31,17 @@ namespace UnityEngine
     {
         static string dataPath;
 
-        // Host-settable; by default a fresh folder under the temp directory. Created on demand; Reset keeps it.
+        // Host-settable; by default one fixed folder per user, as the engine's is per product, so what
+        // one run saves the next run reads. Created on demand; Reset keeps it.
         public static string persistentDataPath
         {
             get
             {
-                dataPath ??= Path.Combine(Path.GetTempPath(), "standin-data-" + Guid.NewGuid().ToString("N"));
+                if (dataPath == null)
+                {
+                    string home = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+                    dataPath = Path.Combine(home.Length > 0 ? home : Path.GetTempPath(), "game-data");
+                }
                 Directory.CreateDirectory(dataPath);
                 return dataPath;
             }
@@ -72,12 +77,15 @@ namespace UnityEngine
 
     public static class Debug
     {
-        // Host-readable: every line written, in order, as printed ("[Log] ...", "[Warning] ...", "[Error] ...").
+        // Host-readable: every line written, in order, as printed ("[Log] ...", "[Warning] ...", "[Error] ...",
+        // "[Exception] ..." for what a script's message or coroutine threw).
         public static List<string> Logs { get; } = new List<string>();
 
         public static void Log(object message) { Write("Log", message); }
         public static void LogWarning(object message) { Write("Warning", message); }
         public static void LogError(object message) { Write("Error", message); }
+
+        internal static void Exception(System.Exception e) { Write("Exception", e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace); }
 
         static void Write(string kind, object message)
         {

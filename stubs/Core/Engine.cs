@@ -1,5 +1,7 @@
 // Stand-in for the engine's player loop (UnityEngine): Time, yield instructions and coroutines,
 // reflection-found messages, and the host-side Engine (Step/Run/Reset/SetFocus) that runs frames.
+// An exception thrown by a script's message or coroutine step is logged ("[Exception] ...") and the
+// frame goes on, as the engine does.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -174,7 +176,8 @@ namespace UnityEngine
                 methods[k] = mi;
             }
             if (mi == null) return null;
-            return mi.Invoke(m, BindingFlags.DoNotWrapExceptions, null, mi.GetParameters().Length == 0 ? null : new[] { arg }, null);
+            try { return mi.Invoke(m, BindingFlags.DoNotWrapExceptions, null, mi.GetParameters().Length == 0 ? null : new[] { arg }, null); }
+            catch (Exception e) { Debug.Exception(e); return null; }
         }
 
         internal static List<MonoBehaviour> Scripts() => objects.ToArray().SelectMany(g => g.comps.OfType<MonoBehaviour>()).ToList();
@@ -308,7 +311,7 @@ namespace UnityEngine
                     return;
                 }
             }
-            catch { c.dead = true; cos.Remove(c); throw; }
+            catch (Exception e) { c.dead = true; cos.Remove(c); Debug.Exception(e); return; }
             c.h.done = c.dead = true;
             cos.Remove(c);
         }

@@ -1,6 +1,9 @@
-// Stand-in for the engine's 2D physics (UnityEngine): bodies move by velocity, axis-aligned boxes
-// and circles overlap (rotation ignored), trigger/collision messages, overlap and line queries.
-// No gravity, no drag applied, no collision response.
+// Stand-in for the engine's 2D physics (UnityEngine): the default gravity pulls non-kinematic bodies,
+// bodies move by velocity, axis-aligned boxes and circles overlap (rotation ignored),
+// trigger/collision messages, overlap and line queries. The one collision response is landing: a
+// body falling onto the top of a solid collider without a body (floor, platform) rests on it; from
+// below or the side it passes through, as through a one-way platform. Bodies never push each other;
+// no drag is applied.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.Tilemaps;
@@ -176,13 +179,21 @@ namespace UnityEngine
             return t >= 0 && t <= 1 ? t : -1;
         }
 
-        // One physics step: move bodies, then send trigger/collision messages for changed contacts.
+        static readonly Vector2 gravity = new Vector2(0, -9.81f);
+
+        // One physics step: gravity, move and land bodies, then send trigger/collision messages for changed contacts.
         internal static void Simulate()
         {
+            var solids = Live().Where(c => !c.isTrigger && (object)c.Body == null).ToList();
             foreach (var g in World.objects.ToArray())
                 if (g.activeInHierarchy)
                     foreach (var rb in g.comps.OfType<Rigidbody2D>())
-                        g.tr.position = g.tr.position + (Vector3)(rb.velocity * Time.fixedDeltaTime);
+                    {
+                        if (!rb.isKinematic) rb.velocity = rb.velocity + gravity * (rb.gravityScale * Time.fixedDeltaTime);
+                        var step = (Vector3)(rb.velocity * Time.fixedDeltaTime);
+                        g.tr.position = g.tr.position + step;
+                        if (!rb.isKinematic && step.y < 0) Land(rb, step.y, solids);
+                    }
             var cols = Live();
             var now = new Dictionary<(Collider2D, Collider2D), bool>();
             var order = new List<(Collider2D, Collider2D)>();
@@ -214,6 +225,36 @@ namespace UnityEngine
                 }
             }
             foreach (var kv in old) if (kv.Value && !now.ContainsKey(kv.Key)) Both(kv.Key, "OnTriggerExit2D");
+        }
+
+        // A body whose solid collider crossed the top of a solid without a body this step rests on that top.
+        static void Land(Rigidbody2D rb, float dy, List<Collider2D> solids)
+        {
+            var at = rb.transform.position;
+            float y = at.y;
+            foreach (var c in Live().Where(c => !c.isTrigger && (object)c.Body == rb))
+            {
+                if (!Extent(c, out var lo, out var hi, out var cy, out var half)) continue;
+                float bottom = cy - half;
+                // How far the object's origin stands above the shape's bottom, exact for its own shapes.
+                float above = c.gameObject == rb.gameObject ? half - c.offset.y * c.transform.lossyScale.y : at.y - bottom;
+                foreach (var s in solids)
+                    if (!ignored.Contains(Key(c, s)) && Extent(s, out var slo, out var shi, out var sy, out var shalf)
+                        && hi >= slo && lo <= shi && bottom < sy + shalf && bottom - dy >= sy + shalf - 1e-4f)
+                        y = System.Math.Max(y, sy + shalf + above);
+            }
+            if (y <= at.y) return;
+            rb.transform.position = new Vector3(at.x, y, at.z);
+            rb.velocity = new Vector2(rb.velocity.x, 0);
+        }
+
+        // A shape's horizontal extent, its centre height and half height in world space; false for no shape.
+        static bool Extent(Collider2D c, out float lo, out float hi, out float cy, out float half)
+        {
+            int k = c.Shape(out var o, out var h);
+            half = k == 2 ? h.x : h.y;
+            lo = o.x - h.x; hi = o.x + h.x; cy = o.y;
+            return k != 0;
         }
 
         static bool On(Collider2D c) => c.enabled && c.gameObject.activeInHierarchy;
