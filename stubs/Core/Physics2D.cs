@@ -184,7 +184,8 @@ namespace UnityEngine
         // One physics step: gravity, move and land bodies, then send trigger/collision messages for changed contacts.
         internal static void Simulate()
         {
-            var solids = Live().Where(c => !c.isTrigger && (object)c.Body == null).ToList();
+            var solid = Live().Where(c => !c.isTrigger).ToList();
+            var solids = solid.Where(c => (object)c.Body == null).ToList();
             foreach (var g in World.objects.ToArray())
                 if (g.activeInHierarchy)
                     foreach (var rb in g.comps.OfType<Rigidbody2D>())
@@ -192,7 +193,7 @@ namespace UnityEngine
                         if (!rb.isKinematic) rb.velocity = rb.velocity + gravity * (rb.gravityScale * Time.fixedDeltaTime);
                         var step = (Vector3)(rb.velocity * Time.fixedDeltaTime);
                         g.tr.position = g.tr.position + step;
-                        if (!rb.isKinematic && step.y < 0) Land(rb, step.y, solids);
+                        if (!rb.isKinematic && step.y < 0) Land(rb, step.y, solid.Where(c => (object)c.Body == rb), solids);
                     }
             var cols = Live();
             var now = new Dictionary<(Collider2D, Collider2D), bool>();
@@ -228,11 +229,11 @@ namespace UnityEngine
         }
 
         // A body whose solid collider crossed the top of a solid without a body this step rests on that top.
-        static void Land(Rigidbody2D rb, float dy, List<Collider2D> solids)
+        static void Land(Rigidbody2D rb, float dy, IEnumerable<Collider2D> own, List<Collider2D> solids)
         {
             var at = rb.transform.position;
             float y = at.y;
-            foreach (var c in Live().Where(c => !c.isTrigger && (object)c.Body == rb))
+            foreach (var c in own)
             {
                 if (!Extent(c, out var lo, out var hi, out var cy, out var half)) continue;
                 float bottom = cy - half;
