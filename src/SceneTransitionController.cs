@@ -16,6 +16,9 @@ public class SceneTransitionController : MonoBehaviour
     [SerializeField]
     private float transitionTime = 1f;
 
+    // While a transition runs, further loads are ignored, so a double press loads one scene.
+    private bool isTransitioning;
+
     private void Awake()
     {
         if (instance != null)
@@ -29,11 +32,15 @@ public class SceneTransitionController : MonoBehaviour
 
     public void LoadScene(string sceneName)
     {
-        StartCoroutine(Transition(sceneName));
+        if (!isTransitioning)
+        {
+            StartCoroutine(Transition(sceneName));
+        }
     }
 
     IEnumerator Transition(string sceneName)
     {
+        isTransitioning = true;
         Animator transition = GetComponentInChildren<Animator>();
         if (transition != null)
         {
@@ -41,5 +48,6 @@ public class SceneTransitionController : MonoBehaviour
         }
         yield return new WaitForSecondsRealtime(transitionTime);
         SceneManager.LoadScene(sceneName);
+        isTransitioning = false;
     }
 }

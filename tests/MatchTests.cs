@@ -124,6 +124,21 @@ public class MatchTests : GameTest
     }
 
     [Fact]
+    public void StartPressedTwiceInItsTransitionLoadsTheStageOnce()
+    {
+        Join(2);
+        Press("Submit");
+        Queue(3);
+        int loads = 0;
+        SceneManager.sceneLoaded += (scene, mode) => loads++;
+        Press("Submit");
+        Press("Submit");
+        Engine.Run(Transition + 1);
+        Assert.Equal(1, loads);
+        Assert.Equal(Scenes.Stage, Scene);
+    }
+
+    [Fact]
     public void PicksStopAtTheRoundCountAndCancelDropsTheLast()
     {
         Join(2);
