@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -14,8 +15,7 @@ public class BasketCatchFish : MonoBehaviour
 
     PowerupController powerupController;
 
-    bool playerIsCloseToBasket;
-    GameObject player;
+    private List<MovePlayer> playersInRange = new List<MovePlayer>();
 
     void Start()
     {
@@ -24,13 +24,13 @@ public class BasketCatchFish : MonoBehaviour
 
     void Update()
     {
-        if (playerIsCloseToBasket)
+        foreach (MovePlayer player in playersInRange)
         {
             PlayerHasFishManager dropFish = player.GetComponent<PlayerHasFishManager>();
-            if (dropFish.playerHasFish && Input.GetButtonDown(player.GetComponent<MovePlayer>().controller.interactButtonName))
+            if (dropFish.playerHasFish && Input.GetButtonDown(player.controller.interactButtonName))
             {
                 dropFish.playerHasFish = false;
-                Score(player.GetComponent<MovePlayer>(), dropFish.fishType);
+                Score(player, dropFish.fishType);
             }
         }
     }
@@ -39,8 +39,7 @@ public class BasketCatchFish : MonoBehaviour
     {
         if (collision.gameObject.CompareTag("Player") && collision.GetComponent<MovePlayer>().myTeam == basketTeam)
         {
-            playerIsCloseToBasket = true;
-            player = collision.gameObject;
+            playersInRange.Add(collision.GetComponent<MovePlayer>());
         }
 
         if (collision.gameObject.layer == 9 && !collision.GetComponent<iFish>().HasBeenScored)
@@ -54,9 +53,9 @@ public class BasketCatchFish : MonoBehaviour
 
     private void OnTriggerExit2D(Collider2D collision)
     {
-        if (collision.gameObject == player)
+        if (collision.gameObject.CompareTag("Player"))
         {
-            playerIsCloseToBasket = false;
+            playersInRange.Remove(collision.GetComponent<MovePlayer>());
         }
     }
 

@@ -103,6 +103,18 @@ public class ModeTests : GameTest
     }
 
     [Fact]
+    public void TheHolderHandsInWithATeammateInTheBasketToo()
+    {
+        MovePlayer[] p = StartMatch(4, "TeamButton");
+        Walk(1, 1, 1.5f);
+        Give(p[0], Kind.normal);
+        p[3].transform.position = p[0].transform.position;
+        Engine.Run(0.1f);
+        Press("KeyboardInteract1");
+        Assert.Equal(new[] { 1, 0, 0, 1 }, Scores(p));
+    }
+
+    [Fact]
     public void BombHitIsPushedToASideEndingTheRound()
     {
         MovePlayer[] p = StartMatch(2, "TeamButton", party: true);
