@@ -290,7 +290,7 @@ public class RoundManager : MonoBehaviour
 
     public bool CanStartANewRound()
     {
-        if (roundsWonLeftTeam > maxNumberOfRoundsToWin || roundsWonRightTeam > maxNumberOfRoundsToWin)
+        if (System.Array.Exists(roundsWonByTeam, roundsWon => roundsWon > maxNumberOfRoundsToWin))
         {
             return false;
         }

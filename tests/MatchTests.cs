@@ -270,6 +270,18 @@ public class MatchTests : GameTest
         Assert.Equal(0, GlobalVars.numOfControllers);
     }
 
+    [Fact]
+    public void AFreeForAllMatchEndsWhenPlayerThreeHasEnoughRounds()
+    {
+        StartMatch(3, "FFAButton");
+        Win(Players()[2]);
+        Engine.Run(3 + Transition);
+        MovePlayer winner = Players()[2];
+        Win(winner);
+        Engine.Run(2.1f);
+        Assert.Equal("Player 3 Wins!", winner.GetComponentInChildren<TextMeshProUGUI>().text);
+    }
+
     [Theory]
     [InlineData(3, 2)]
     [InlineData(4, 3)]
