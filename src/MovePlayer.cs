@@ -240,6 +240,8 @@ public class MovePlayer : MonoBehaviour
     {
         InitializeComponents();
         canMove = true;
+        // GameManager turns a player at a right-side spawn to face left before its Start.
+        dir = transform.localScale.x > 0 ? 1 : -1;
 
         SetParticleColors();
         audioManager = AudioManager.instance;

@@ -123,7 +123,7 @@ public class PlayerHasFishManager : MonoBehaviour
         // The player list is taken once at Start, so players spawned later are not in it and their
         // colliders are not ignored by thrown fish.
         players = GameObject.FindGameObjectsWithTag("Player");
-        isFacingRight = true;
+        isFacingRight = transform.localScale.x > 0;
 
         audioManager = AudioManager.instance;
 

@@ -12,7 +12,7 @@ public class FishTests : GameTest
 
     // From the menu, two keyboard players join and pick their cats, one round of the first level
     // of a page is queued and started, and the stage's countdown runs out. P1 (blue) stands at x 3,
-    // P2 (orange) at x -3, both in the pond; both throw rightward until they turn.
+    // P2 (orange) at x -3, both in the pond, each facing the middle.
     void Match(string page = "TeamButton")
     {
         Load(Scenes.MainMenu);
@@ -176,6 +176,15 @@ public class FishTests : GameTest
         Engine.Run(0.1f);
         Vector3 v = (t.position - from) / (Time.time - start);
         Assert.Equal(vx, v.x, 0);
+    }
+
+    [Fact]
+    public void APlayerAtTheRightSpawnThrowsLeftBeforeItTurns()
+    {
+        Match();
+        Give(p1, FishKind.normal);
+        Press("KeyboardThrow1");
+        Assert.Equal(-8, Thrown<Fish>().GetComponent<Rigidbody2D>().velocity.x);
     }
 
     [Fact]
