@@ -68,8 +68,8 @@ public class ShrineDetectFish : MonoBehaviour
         //when shrine detects the player enter..
         if (collision.gameObject.tag == "Player")
         {
-            // These are cached from whichever player touched the trigger last, and the later
-            // coroutine and handlers read them.
+            // These are cached from whichever player touched the trigger last; only pondScript is
+            // read later, by CheckIfInteractWithShrine.
             hasFishScript = collision.GetComponent<PlayerHasFishManager>();
             iconScript = collision.GetComponentInChildren<ImageActive>();
             MovePlayer moveScript = collision.GetComponent<MovePlayer>();
@@ -166,10 +166,11 @@ public class ShrineDetectFish : MonoBehaviour
             // justPickedUpFish stops the same press that picked the fish up from also placing it.
             if (fishScript.fishType == PlayerHasFishManager.Fish.normal && fishScript.playerHasFish && !SpecialFishIsOnShrine && !fishScript.justPickedUpFish)
             {
+                fishScript.playerHasFish = false;
                 StartCoroutine(FishOnShrineCooldown());
                 collision.GetComponentInChildren<ImageActive>().TurnInteractImageOff();
             }
-            else if (SpecialFishIsOnShrine && !hasFishScript.playerHasFish)
+            else if (SpecialFishIsOnShrine && !fishScript.playerHasFish)
             {
                 // The buffer runs before handing over the fish so the same press doesn't also
                 // trigger eating at the pond.
@@ -199,12 +200,6 @@ public class ShrineDetectFish : MonoBehaviour
 
     private IEnumerator FishOnShrineCooldown()
     {
-        // Null when a thrown fish arrives before any player has entered; otherwise it clears the
-        // fish of the last player in range.
-        if( hasFishScript != null)
-            hasFishScript.playerHasFish = false;
-
-
         animator.SetBool("FishOnShrine", true);
 
 

@@ -331,6 +331,19 @@ public class FishTests : GameTest
     }
 
     [Fact]
+    public void AFishLaidOnTheShrineLeavesTheLayersPawsNotARivalsThere()
+    {
+        Match();
+        Give(p1, FishKind.normal);
+        Give(p2, FishKind.normal);
+        p1.transform.position = p2.transform.position = new Vector3(7, -1.5f, 0);
+        Engine.Run(0.1f);
+        Press("KeyboardInteract1");
+        Assert.False(Of<PlayerHasFishManager>(p1).playerHasFish);
+        Assert.True(Of<PlayerHasFishManager>(p2).playerHasFish);
+    }
+
+    [Fact]
     public void TheFreeForAllShrineGivesItsSpecialFishToAnyone()
     {
         Match("FFAButton");
