@@ -1,11 +1,14 @@
 // The engine's part: loads the first scene, runs frames and feeds the devices from standard input.
-// One command a line: press NAME | hold NAME | release NAME | axis NAME VALUE | wait SECONDS.
-// NAME is a button or axis name the scripts read ("KeyboardJump1", "Submit") or a KeyCode ("F").
+// One command a line: press NAME | hold NAME | release NAME | axis NAME VALUE | wait SECONDS |
+// click NAME | pads NAME, NAME, ...
+// NAME is a button or axis name the scripts read ("KeyboardJump1", "Submit") or a KeyCode ("F");
+// for click, the name of a button or toggle; for pads, joystick names as the system reports them.
 using System;
 using System.Globalization;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 namespace Example
 {
@@ -43,6 +46,12 @@ namespace Example
                     case "axis":
                         Input.SetAxis(words[1], float.Parse(words[2], CultureInfo.InvariantCulture));
                         break;
+                    case "click":
+                        Click(words[1]);
+                        break;
+                    case "pads":
+                        Input.SetJoystickNames(Array.ConvertAll(line.Trim().Substring(4).Split(','), n => n.Trim()));
+                        break;
                     case "wait":
                         Engine.Run(float.Parse(words[1], CultureInfo.InvariantCulture));
                         PrintPlayers();
@@ -64,6 +73,28 @@ namespace Example
             {
                 Input.SetButton(name, held);
             }
+        }
+
+        // A mouse click on an active button or toggle: it is selected, then clicked or flipped.
+        private static void Click(string name)
+        {
+            GameObject go = GameObject.Find(name);
+            Selectable target = go != null ? go.GetComponent<Selectable>() : null;
+            if (target == null || !target.interactable)
+            {
+                Console.WriteLine((target == null ? "no active button or toggle: " : "not interactable: ") + name);
+                return;
+            }
+            target.Select();
+            if (target is Toggle toggle)
+            {
+                toggle.isOn = !toggle.isOn;
+            }
+            else if (target is Button button)
+            {
+                button.onClick.Invoke();
+            }
+            Engine.Step();
         }
 
         // What the screen shows of each player: number, position, health, held fish, score.
