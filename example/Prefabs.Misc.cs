@@ -75,6 +75,7 @@ namespace Example
             s.AddComponent<Animator>();
             s.AddComponent<CinemachineImpulseSource>();
             s.AddComponent<StarCameraShake>();
+            s.AddComponent<StarAppearClip>();
             return s;
         }
 

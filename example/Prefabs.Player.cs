@@ -185,4 +185,21 @@ namespace Example
             scratchBox.SetActive(false);
         }
     }
+
+    // Stands in for the star's appear clip, which shakes the camera (StarCameraShake.DoCameraShake)
+    // each time the StarAppear trigger plays it; stars redrawn for earlier wins don't play it.
+    public class StarAppearClip : MonoBehaviour
+    {
+        int played;
+
+        void Update()
+        {
+            int appears = GetComponent<Animator>().TriggerCount("StarAppear");
+            if (appears > played)
+            {
+                played = appears;
+                GetComponent<StarCameraShake>().DoCameraShake();
+            }
+        }
+    }
 }
