@@ -266,7 +266,7 @@ namespace Example
                 .With("victoryShadowPos", new Vector2(-10, -5))
                 .With("countDownText", countDown).With("roundText", round).With("roundShadowText", roundShadow)
                 .With("roundNumText", roundNum).With("roundNumShadowText", roundNumShadow).With("fightTexts", fight)
-                .With("allText", new[] { round, roundShadow, roundNum, roundNumShadow, fight[0], fight[1], fight[2], fight[3] })
+                .With("allText", new TextMeshProUGUI[0])
                 .With("allPanels", new[] { banner.Image("RoundPanel"), banner.Image("VictoryPanel") })
                 .With("timer", timer);
             playerCam.orangeGradient = orange;
