@@ -199,7 +199,7 @@ namespace Example
                     .With("overtimeText", overtime.GetComponent<OvertimeText>());
                 GameObject targetRoot = Root("EventTargets");
                 targets = targetRoot.AddComponent<EventTargetManager>()
-                    .With("targetPrefab", Prefabs.EventTarget())
+                    .With("targetPrefab", Prefabs.EventTarget()).With("maxTargetsAtOnce", 3)
                     .With("targetLocations", new List<Transform>
                     {
                         targetRoot.Child("Location1", -2, -1.5f).transform,

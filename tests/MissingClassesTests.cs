@@ -247,9 +247,8 @@ public class MissingClassesTests : GameTest
         Give(Player(2), PlayerHasFishManager.Fish.swordFish);
         Press("KeyboardThrow2");
         Engine.Run(0.2f);
-        int broken = 3 - Object.FindObjectsOfType(typeof(EventTarget)).Length;
-        Assert.True(broken > 0);
-        Assert.Equal((0, broken), (Player(1).Score.Score, Player(2).Score.Score));
+        Assert.Equal(0, Player(1).Score.Score);
+        Assert.True(Player(2).Score.Score > 0);
     }
 
     [Fact]

@@ -174,20 +174,20 @@ public class ModeTests : GameTest
     {
         MovePlayer[] p = StartMatch(2, "EventButton");
         EventTimer timer = Object.FindObjectOfType<EventTimer>();
-        Press("KeyboardSlap1");
-        Press("KeyboardSlap2");
+        // Targets come back, so each board breaks one directly: a slap could break the new one too.
+        EventTarget[] targets = (EventTarget[])Object.FindObjectsOfType(typeof(EventTarget));
+        targets[0].DestroyTarget(p[0]);
+        targets[1].DestroyTarget(p[1]);
         Assert.Equal(new[] { 1, 1 }, Scores(p));
         Engine.Run(timer.CurrentTime + 0.1f);
 
         Assert.True(timer.timeStarted && timer.CurrentTime > 29);
         Assert.Equal("OVERTIME", GameObject.Find("OvertimeText").GetComponent<TextMeshProUGUI>().text);
         Assert.False(GlobalVars.startWinState);
-        Walk(1, -1, 1f / 60);
-        Give(p[0], Kind.swordFish);
-        Press("KeyboardThrow1");
+        Object.FindObjectOfType<EventTarget>().DestroyTarget(p[0]);
         Engine.Run(0.3f);
 
-        // The thrower's board: 1 + 3 capped at MaxScore 3.
+        // Player one's board: 1 + 3 capped at MaxScore 3.
         Assert.Equal(new[] { 3, 1 }, Scores(p));
         Assert.Equal(MovePlayer.Team.blue, GlobalVars.winningTeamFFA);
         Dictionary<string, object> match = Assert.Single(Sent("match_results"));
