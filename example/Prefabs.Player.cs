@@ -46,6 +46,7 @@ namespace Example
             prompt.playerNumberImage = number.GetComponent<Image>();
             GameObject slider = canvas.Child("FishSlider", 0, 0.6f);
             Image sliderBack = slider.Image("SliderBackground"), sliderFill = slider.Image("SliderFill");
+            sliderFill.fillAmount = 0;
             slider.AddComponent<SliderManager>().With("background", sliderBack).With("fill", sliderFill);
 
             healthBar.AddComponent<IceBlockManager>().With("particles", Particle("IceBreakParticles").GetComponent<ParticleSystem>());
