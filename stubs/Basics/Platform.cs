@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -85,7 +86,12 @@ namespace UnityEngine
         public static void LogWarning(object message) { Write("Warning", message); }
         public static void LogError(object message) { Write("Error", message); }
 
-        internal static void Exception(System.Exception e) { Write("Exception", e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace); }
+        // The script's frames only, as the engine prints them, not the host's that called it.
+        internal static void Exception(System.Exception e)
+        {
+            var frames = (e.StackTrace ?? "").Split('\n').TakeWhile(l => !l.Contains("InvokeStub_") && !l.Contains("System.Reflection.") && !l.Contains("UnityEngine.World."));
+            Write("Exception", e.GetType().Name + ": " + e.Message + "\n" + string.Join("\n", frames));
+        }
 
         static void Write(string kind, object message)
         {
