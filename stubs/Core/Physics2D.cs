@@ -184,7 +184,9 @@ namespace UnityEngine
         // One physics step: gravity, move and land bodies, then send trigger/collision messages for changed contacts.
         internal static void Simulate()
         {
-            var solid = Live().Where(c => !c.isTrigger).ToList();
+            // Moving and landing change where shapes are, not which colliders take part.
+            var cols = Live();
+            var solid = cols.Where(c => !c.isTrigger).ToList();
             var solids = solid.Where(c => (object)c.Body == null).ToList();
             foreach (var g in World.objects.ToArray())
                 if (g.activeInHierarchy)
@@ -195,7 +197,6 @@ namespace UnityEngine
                         g.tr.position = g.tr.position + step;
                         if (!rb.isKinematic && step.y < 0) Land(rb, step.y, solid.Where(c => (object)c.Body == rb), solids);
                     }
-            var cols = Live();
             var now = new Dictionary<(Collider2D, Collider2D), bool>();
             var order = new List<(Collider2D, Collider2D)>();
             for (int i = 0; i < cols.Count; i++)
