@@ -133,8 +133,7 @@ public class FishTests : GameTest
     public void AThrownFishFliesFromItsThrowerAndBlinksOutAfterLanding()
     {
         Match();
-        // Thrown away from its team's shrine, which would take it.
-        Face(p1, -1);
+        // P1 faces the middle, so its throw goes away from its team's shrine, which would take it.
         Give(p1, FishKind.normal);
         Press("KeyboardThrow1");
         Fish fish = Thrown<Fish>();
