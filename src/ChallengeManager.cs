@@ -285,6 +285,10 @@ public class ChallengeManager : MonoBehaviour
     //Clean after a challenge, then open a result screen.
     void HandleResult(bool success)
     {
+        if (challengeDone)
+        {
+            return;
+        }
         // Setting this flag also hides the live trophy preview and keeps the player frozen from
         // now on.
         challengeDone = true;

@@ -193,6 +193,17 @@ public class SinglePlayerTests : GameTest
         Assert.False(File.Exists(RecordsFile));
     }
 
+    [Fact]
+    public void FirstResultStands_AFallAfterTheGoalChangesNothing()
+    {
+        Enter(Scenes.ScoreChallenge);
+        Object.FindObjectOfType<ChallengeScoreBoard>().IncreaseScore(3);
+        At(GameObject.Find("Goal").transform.position.x);
+        At(0, -9);
+        Assert.Equal("New Record!", Text("ResultText"));
+        Assert.Equal(2, Records[Scenes.ScoreChallenge + "_Trophy"]);
+    }
+
     [Theory]
     [InlineData(ChallengeManager.ChallengeType.Time, 20f, 19f, true)]
     [InlineData(ChallengeManager.ChallengeType.Time, 20f, 20f, false)]
