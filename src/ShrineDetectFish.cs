@@ -112,7 +112,7 @@ public class ShrineDetectFish : MonoBehaviour
         }
 
         //To give fish to a shrine with any player
-        if (collision.gameObject.tag == "Fish" && collision.gameObject.GetComponent<iFish>().fishType == PlayerHasFishManager.Fish.normal && !SpecialFishIsOnShrine)
+        if (collision.gameObject.tag == "Fish" && collision.gameObject.GetComponent<iFish>().fishType == PlayerHasFishManager.Fish.normal && !SpecialFishIsOnShrine && !collision.GetComponent<iFish>().HasBeenScored)
         {
             //to let the ground(gameObject) know it hit the fish.
             collision.GetComponent<iFish>().HasBeenScored = true;

@@ -330,6 +330,21 @@ public class FishTests : GameTest
     }
 
     [Fact]
+    public void AThrownFishOnTheShrineIsLaidOnceThoughBothItsCollidersTouch()
+    {
+        Match();
+        int summons = 0;
+        System.Action<int> count = team => summons++;
+        ShrineDetectFish.SpecialFishSummonedByTeam += count;
+        Give(p1, FishKind.normal);
+        Press("KeyboardThrow1");
+        Land(Thrown<Fish>(), 7);
+        Engine.Run(0.1f);
+        ShrineDetectFish.SpecialFishSummonedByTeam -= count;
+        Assert.Equal(1, summons);
+    }
+
+    [Fact]
     public void AFishLaidOnTheShrineLeavesTheLayersPawsNotARivalsThere()
     {
         Match();
