@@ -40,7 +40,7 @@ namespace UnityEngine
             {
                 if (dataPath == null)
                 {
-                    string home = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+                    string home = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify);
                     dataPath = Path.Combine(home.Length > 0 ? home : Path.GetTempPath(), "game-data");
                 }
                 Directory.CreateDirectory(dataPath);
