@@ -124,9 +124,9 @@ namespace Example
             hud.AddComponent<GridLayoutGroup>();
             Floor();
             Transform[] spawns = Points("SpawnPoints", SpawnXY);
-            // Along the bottom edge of the view, where KeepPlayerOnScreen holds a falling player.
+            // Below the floor and wide enough to catch a fish that slides or is thrown off its ends.
             GameObject deathPlane = Root("DeathPlane", 0, -5.5f);
-            deathPlane.Box(40, 2, true);
+            deathPlane.Box(100, 2, true);
             deathPlane.AddComponent<DeathPlane>();
             deathPlane.AddComponent<KillTheFish>();
 
@@ -202,9 +202,12 @@ namespace Example
                     .With("targetPrefab", Prefabs.EventTarget()).With("maxTargetsAtOnce", 3)
                     .With("targetLocations", new List<Transform>
                     {
-                        targetRoot.Child("Location1", -2, -1.5f).transform,
-                        targetRoot.Child("Location2", 0, -1.5f).transform,
-                        targetRoot.Child("Location3", 2, -1.5f).transform,
+                        targetRoot.Child("Location1", -7.5f, -1.5f).transform,
+                        targetRoot.Child("Location2", -4.5f, -1.5f).transform,
+                        targetRoot.Child("Location3", -1.5f, -1.5f).transform,
+                        targetRoot.Child("Location4", 1.5f, -1.5f).transform,
+                        targetRoot.Child("Location5", 4.5f, -1.5f).transform,
+                        targetRoot.Child("Location6", 7.5f, -1.5f).transform,
                     });
             }
 

@@ -150,7 +150,7 @@ namespace Example
             Pause();
             Transform spawn = Points("SpawnPoint", -4, -1.5f)[0];
             GameObject deathPlane = Root("DeathPlane", 0, -9);
-            deathPlane.Box(40, 2, true);
+            deathPlane.Box(100, 2, true);
             deathPlane.AddComponent<DeathPlane>();
 
             GameObject ui = Root("ChallengeCanvas");

@@ -244,9 +244,10 @@ public class MissingClassesTests : GameTest
     {
         Play(l => l.EventButton());
         Assert.Equal(3, Object.FindObjectsOfType(typeof(EventTarget)).Length);
+        // Two of the six locations lie behind player two, so one of the three targets is in the throw's way.
         Give(Player(2), PlayerHasFishManager.Fish.swordFish);
         Press("KeyboardThrow2");
-        Engine.Run(0.2f);
+        Engine.Run(0.6f);
         Assert.Equal(0, Player(1).Score.Score);
         Assert.True(Player(2).Score.Score > 0);
     }
