@@ -40,8 +40,8 @@ public class ChallengeLever : Challenge
 
     private void Start()
     {
-        // With no activation challenge the lever starts usable; canBeActivated is not checked by
-        // FlipLever.
+        // With no activation challenge the lever starts usable; otherwise it waits for its
+        // activation challenge.
         canBeActivated = activationChallenge == null;
         leverAnimator = GetComponent<Animator>();
         audioManager = AudioManager.instance;
@@ -52,7 +52,7 @@ public class ChallengeLever : Challenge
     #region Function to Flip Lever
     public void FlipLever(MovePlayer playerWhoHit)
     {
-        if (!isFlipping)
+        if (!isFlipping && canBeActivated)
         {
             StartCoroutine(LeverFlipping());
             playerWhoHit.DoHitStop(hitstopDuration);

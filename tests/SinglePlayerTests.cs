@@ -287,6 +287,20 @@ public class SinglePlayerTests : GameTest
         Assert.Equal(new Vector3(6, -1, 0), gate.position);
     }
 
+    // A full basket locks the lever.
+    [Fact]
+    public void LockedLeverAndGate_StayAsTheyAre()
+    {
+        Enter(Scenes.ScoreChallenge);
+        List<bool> reports = new List<bool>();
+        Object.FindObjectOfType<ChallengeLever>().ChallengeResult += reports.Add;
+        Hit(1.3f);
+        Object.FindObjectOfType<ChallengeScoreBoard>().IncreaseScore(3);
+        Hit(-3);
+        Assert.Empty(reports);
+        Assert.Equal(new Vector3(6, -1, 0), GameObject.Find("Gate").transform.position);
+    }
+
     [Fact]
     public void TargetManager_ReportsSuccessOnceItsPresetTargetsAreGone()
     {
