@@ -61,12 +61,12 @@ public class ChallengeGate : ChallengeListener
     protected override void HandleActivationEvent(bool result)
     {
         // Each event toggles the position whatever the result, so a true and a false both move the
-        // gate.
+        // gate; a gate that isn't reversible stays at its second location.
         if (transform.position == startingLocation)
         {
             transform.position = secondLocation.position;
         }
-        else
+        else if (movementReversible)
         {
             transform.position = startingLocation;
         }

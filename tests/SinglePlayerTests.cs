@@ -272,7 +272,7 @@ public class SinglePlayerTests : GameTest
     }
 
     [Fact]
-    public void Lever_ReportsTrueThenFalse_AndTheGateMovesOnEachReport()
+    public void Lever_ReportsTrueThenFalse_AndTheGateMovesOnEachReportUnlessNotReversible()
     {
         Enter(Scenes.ScoreChallenge);
         List<bool> reports = new List<bool>();
@@ -285,6 +285,10 @@ public class SinglePlayerTests : GameTest
         Hit(-3);
         Assert.Equal(new[] { true, false }, reports);
         Assert.Equal(new Vector3(6, -1, 0), gate.position);
+        gate.GetComponent<ChallengeGate>().SetSerialized("movementReversible", false);
+        Hit(-3);
+        Hit(-3);
+        Assert.Equal(new Vector3(6, 2, 0), gate.position);
     }
 
     // A full basket locks the lever.
