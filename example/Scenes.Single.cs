@@ -85,8 +85,8 @@ namespace Example
 
         // Put fish in the basket (Score) or keep your health (Survival) until the goal or the end of
         // the 30 s. A dummy holds the fish to steal; slapping the lever opens the gate before the
-        // basket and slides the obstacle away, until a full basket locks it; sword fish fly at the
-        // height of a teleporting platform.
+        // basket and slides the obstacle away, until a full basket locks it; a second lever, far
+        // left, keeps the gate where it stands; sword fish fly at the height of a teleporting platform.
         static void BuildPartsChallenge(ChallengeManager.ChallengeType type)
         {
             bool scoring = type == ChallengeManager.ChallengeType.Score;
@@ -99,8 +99,12 @@ namespace Example
             lever.Box(1, 1, true);
             lever.AddComponent<Animator>();
             ChallengeLever flip = lever.AddComponent<ChallengeLever>().With("deactivationChallenges", new List<Challenge> { score });
+            GameObject lockLever = Root("LockLever", -12, -1.5f);
+            lockLever.Box(1, 1, true);
+            lockLever.AddComponent<Animator>();
             GameObject gate = Solid("Gate", 6);
             gate.AddComponent<ChallengeGate>().With("activationChallenge", flip)
+                .With("deactivationChallenges", new List<Challenge> { lockLever.AddComponent<ChallengeLever>() })
                 .With("secondLocation", Points("GateOpen", 6, 2)[0]).With("additionalActivationChallenges", new List<Challenge>());
             GameObject obstacle = Solid("Obstacle", 4);
             obstacle.AddComponent<ParticleSystem>();

@@ -25,7 +25,7 @@ public class ChallengeGate : ChallengeListener
     [SerializeField]
     private System.Collections.Generic.List<Challenge> additionalActivationChallenges;
 
-    private bool canMove;
+    private bool canMove = true;
 
     private Vector3 startingLocation;
 
@@ -61,7 +61,12 @@ public class ChallengeGate : ChallengeListener
     protected override void HandleActivationEvent(bool result)
     {
         // Each event toggles the position whatever the result, so a true and a false both move the
-        // gate; a gate that isn't reversible stays at its second location.
+        // gate; a deactivated gate stays where it is, and one that isn't reversible stays at its
+        // second location.
+        if (!canMove)
+        {
+            return;
+        }
         if (transform.position == startingLocation)
         {
             transform.position = secondLocation.position;
@@ -75,7 +80,7 @@ public class ChallengeGate : ChallengeListener
     // Stops movement if challenge is failed.
     protected override void HandleDeactivationEvent(bool result)
     {
-        // canMove is never read, so deactivation doesn't stop the gate from moving.
+        // The gate stays where it is from now on.
         canMove = false;
     }
 

@@ -291,7 +291,7 @@ public class SinglePlayerTests : GameTest
         Assert.Equal(new Vector3(6, 2, 0), gate.position);
     }
 
-    // A full basket locks the lever.
+    // The lock lever keeps the gate where it stands; a full basket locks the lever.
     [Fact]
     public void LockedLeverAndGate_StayAsTheyAre()
     {
@@ -299,10 +299,13 @@ public class SinglePlayerTests : GameTest
         List<bool> reports = new List<bool>();
         Object.FindObjectOfType<ChallengeLever>().ChallengeResult += reports.Add;
         Hit(1.3f);
+        Hit(-13);
+        Hit(-3);
+        Assert.Equal(new[] { true }, reports);
+        Assert.Equal(new Vector3(6, -1, 0), GameObject.Find("Gate").transform.position);
         Object.FindObjectOfType<ChallengeScoreBoard>().IncreaseScore(3);
         Hit(-3);
-        Assert.Empty(reports);
-        Assert.Equal(new Vector3(6, -1, 0), GameObject.Find("Gate").transform.position);
+        Assert.Equal(new[] { true }, reports);
     }
 
     [Fact]
