@@ -84,8 +84,9 @@ public class ChallengeDoor : MonoBehaviour
             case ChallengeManager.ChallengeType.Time:
             case ChallengeManager.ChallengeType.Target:
                 // Example: 125.456 seconds gives 2 minutes and 5.46 seconds, shown as 02:05.46.
-                double dotDotDotSeconds = System.Math.Max(0, System.Math.Round(timeRecord % 60, 2));
-                formattedRecord = string.Format("{0:00}:{1:00.00}", System.Math.Max(0, Mathf.Floor(timeRecord / 60)), dotDotDotSeconds);
+                double roundedRecord = System.Math.Round(timeRecord, 2);
+                double dotDotDotSeconds = System.Math.Max(0, roundedRecord % 60);
+                formattedRecord = string.Format("{0:00}:{1:00.00}", System.Math.Max(0, System.Math.Floor(roundedRecord / 60)), dotDotDotSeconds);
                 break;
         }
 

@@ -228,8 +228,9 @@ public class ChallengeManager : MonoBehaviour
             case ChallengeType.Target:
                 // Splits the value into minutes and seconds with two decimals. For example, 75.5
                 // is shown as "01:15.50". Negative values are clamped to zero.
-                double seconds = System.Math.Max(0, System.Math.Round(score % 60, 2));
-                return string.Format("{0:00}:{1:00.00}", System.Math.Max(0, Mathf.Floor((float)score / 60)), seconds);
+                double time = System.Math.Round(score, 2);
+                double seconds = System.Math.Max(0, time % 60);
+                return string.Format("{0:00}:{1:00.00}", System.Math.Max(0, System.Math.Floor(time / 60)), seconds);
             default:
                 return "Error";
         }

@@ -114,8 +114,9 @@ public class ChallengeTimer : Challenge
     {
         string stringTime = CurrentTime.ToString();
 
-        double seconds = System.Math.Max(0, System.Math.Round(CurrentTime % 60, 2));
-        stringTime = string.Format("{0:00}:{1:00.00}", Mathf.Max(0, Mathf.Floor(CurrentTime / 60)), seconds);
+        double time = System.Math.Round(CurrentTime, 2);
+        double seconds = System.Math.Max(0, time % 60);
+        stringTime = string.Format("{0:00}:{1:00.00}", System.Math.Max(0, System.Math.Floor(time / 60)), seconds);
 
         text.text = stringTime;
     }

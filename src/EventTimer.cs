@@ -89,10 +89,11 @@ public class EventTimer : MonoBehaviour
         string time = CurrentTime.ToString();
         // Rounding to two places and clamping at 0 keeps the last frame of a countdown from
         // showing a negative value.
-        double seconds = Math.Max(0, Math.Round(CurrentTime % 60, 2));
+        double rounded = Math.Round(CurrentTime, 2);
+        double seconds = Math.Max(0, rounded % 60);
 
         // Formats as minutes:seconds, for example 75.5 s shows as 01:15.50.
-        time = string.Format("{0:00}:{1:00.00}", Math.Max(0, Mathf.Floor(CurrentTime / 60)), seconds);
+        time = string.Format("{0:00}:{1:00.00}", Math.Max(0, Math.Floor(rounded / 60)), seconds);
 
         text.text = time;
     }
