@@ -19,6 +19,8 @@ public class TeleportingObject : ChallengeListener
         shouldMove = result;
         if (shouldMove)
         {
+            // A cycle still running from before a deactivation ends here, so only one moves it.
+            StopAllCoroutines();
             StartCoroutine(Move());
         }
     }
