@@ -40,9 +40,12 @@ public class DeathWatch : Challenge
 
     private void OnEnable()
     {
-        // Subscribes whatever the flag is. CheckPlayerDeath tests the flag itself, so a
-        // subscription while it is false reports nothing.
-        PlayerHealth.PlayerIsDead += CheckPlayerDeath;
+        // Subscribes only while watching, as the property does, so turning watching on later
+        // never adds a second handler.
+        if (ShouldCheckPlayerDeath)
+        {
+            PlayerHealth.PlayerIsDead += CheckPlayerDeath;
+        }
         if(activationChallenge != null)
         {
             activationChallenge.ChallengeResult += HandleActivationEvent;
