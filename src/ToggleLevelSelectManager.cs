@@ -170,6 +170,7 @@ public class ToggleLevelSelectManager : MonoBehaviour
     {
         freeForAll = false;
         events = false;
+        classicPageActive = true;
         choicePanel.SetActive(false);
         levelSelectPanel.SetActive(true);
         teamPanel.SetActive(true);

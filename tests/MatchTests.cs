@@ -124,6 +124,19 @@ public class MatchTests : GameTest
     }
 
     [Fact]
+    public void TeamPagesOpenAgainOnTheClassicPageAfterBackFromTheParty()
+    {
+        Join(2);
+        Find<Button>("TeamButton").onClick.Invoke();
+        Find<Button>("ScrollRightButton").onClick.Invoke();
+        Find<Button>("BackButton").onClick.Invoke();
+        Find<Button>("TeamButton").onClick.Invoke();
+        Engine.Run(0.25f);
+        Queue(1);
+        Assert.Equal("Stage1Preview", QueueImages()[0]);
+    }
+
+    [Fact]
     public void StartPressedTwiceInItsTransitionLoadsTheStageOnce()
     {
         Join(2);
