@@ -10,22 +10,17 @@ public class SelectOnInput : MonoBehaviour
     [SerializeField] private GameObject selectedObject;
     bool ifMenuActive;
     /// <summary>
-    /// While selectedObject is active, this starts a new coroutine every frame, so the first button
-    /// is selected again each frame.
+    /// When selectedObject becomes active, this starts the coroutine once, so the first button is
+    /// selected and the player can then move on from it.
     /// </summary>
     private void Update()
     {
-        //to see if panel is active
-        if(selectedObject.active == true)
-        {
-            ifMenuActive = true;
-        }
-        
-        if(ifMenuActive == true)
+        //to see if panel has just become active
+        if(selectedObject.active == true && ifMenuActive == false)
         {
             StartCoroutine(highlightBtn());
-            ifMenuActive = false;
         }
+        ifMenuActive = selectedObject.active;
     }
 
     /// <summary>

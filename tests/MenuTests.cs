@@ -305,7 +305,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void MenuHelpersSpinTheFishAndKeepTheFirstButtonSelected()
+    public void MenuHelpersSpinTheFishAndSelectTheFirstButtonWhenThePanelOpens()
     {
         Menu();
         Transform fish = Find("SpinningFish").transform;
@@ -322,6 +322,11 @@ public class MenuTests : GameTest
         Engine.Step();
         Engine.Step();
         Assert.Equal("StartButton", Selected);
+        // Only the panel's opening selects it; moving on to another button then stays.
+        EventSystem.current.SetSelectedGameObject(Find("QuitButton"));
+        Engine.Step();
+        Engine.Step();
+        Assert.Equal("QuitButton", Selected);
     }
 
     [Fact]
