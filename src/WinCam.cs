@@ -68,8 +68,8 @@ public class WinCam : MonoBehaviour
             // colours as the round camera.
             orangeGradient = declareNewRoundCam.orangeGradient;
             blueGradient = declareNewRoundCam.blueGradient;
-            ppuCam = GetComponent<PixelPerfectCamera>();
         }
+        ppuCam = GetComponent<PixelPerfectCamera>();
 
     }
 
@@ -199,7 +199,10 @@ public class WinCam : MonoBehaviour
         ppuCam.refResolutionY = (int)wcResolution.y;
         Camera.main.orthographicSize = wcSize;
         winCam.m_Lens.OrthographicSize = wcSize;
-        starScript.GetComponentInParent<Canvas>().renderMode = RenderMode.WorldSpace;
+        // A single-player win has no star, so no star canvas to switch.
+        if(starScript != null){
+            starScript.GetComponentInParent<Canvas>().renderMode = RenderMode.WorldSpace;
+        }
     }
     /// <summary>
     /// Sets the text  for the winning player and changes the color. 

@@ -284,6 +284,26 @@ public class MatchTests : GameTest
     }
 
     [Fact]
+    public void ASinglePlayerWinSwitchesToTheWinCamera()
+    {
+        Join(1);
+        Load(Scenes.LevelSelect);
+        Engine.Step();
+        Find<Button>("FFAButton").onClick.Invoke();
+        Queue(3);
+        Press("Submit");
+        while (Scene != Scenes.FfaStage)
+        {
+            Engine.Step();
+        }
+        // The stage's camera as a single-player scene sets it; the lone player wins at once.
+        Object.FindObjectOfType<WinCam>().SetSerialized("isSinglePlayer", true);
+        Engine.Run(1);
+        Assert.True(Find<Transform>("WinCam").gameObject.activeSelf);
+        Assert.Equal("Mission Complete!", Players()[0].GetComponentInChildren<TextMeshProUGUI>().text);
+    }
+
+    [Fact]
     public void AFreeForAllMatchEndsWhenPlayerThreeHasEnoughRounds()
     {
         StartMatch(3, "FFAButton");
