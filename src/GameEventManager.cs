@@ -227,12 +227,15 @@ public class GameEventManager : MonoBehaviour
 
     private void CheckQuit()
     {
-        quitMatch = true;
-
         // A quit during a challenge is sent as a failure with a record of -1.
         if (singlePlayer) SendChallengeModeEvent(ChallengeParameters.challengeName, ChallengeParameters.challengeType,
                                                  -1, false);
-        else if (activeMatch) SendEndMatchEvent();
+        else if (activeMatch)
+        {
+            // Set only for the match it ends, which clears it, so no later match reads it.
+            quitMatch = true;
+            SendEndMatchEvent();
+        }
     }
 
     private void CheckFinishedChallenge(float record, bool success)

@@ -216,6 +216,25 @@ public class ModeTests : GameTest
         Assert.Equal(0, session["rounds_finished"]);
     }
 
+    [Fact]
+    public void AMatchAfterAQuitChallengeSendsOneFinishedRound()
+    {
+        Load(Scenes.MainMenu);
+        Load(Scenes.Lobby);
+        Press("KeyboardJump1");
+        Load(Scenes.Challenge);
+        Press("KeyboardPause");
+        Click("QuitButton");
+        Engine.Run(1);
+        MovePlayer[] p = StartMatch(2, "TeamButton");
+        p[0].Score.IncreaseScore(3, p[0], false);
+        Engine.Run(8);
+
+        Assert.Single(Sent("challenge_stage_results"));
+        Assert.Equal("score", Assert.Single(Sent("match_results"))["win_method"]);
+        Assert.Equal(1, Assert.Single(Sent("round_results"))["matches_in_round"]);
+    }
+
     [Theory]
     [InlineData(1, true)]
     [InlineData(0, false)]
