@@ -136,6 +136,7 @@ public class GameEventManager : MonoBehaviour
         matchTime = 0;
         firstSpecialFishSummoned = 0;
         totalSpecialFishWaitTime = 0;
+        averageSpecialFishWaitTime = 0;
 
         scoreWin = false;
         bombWin = false;

@@ -44,6 +44,14 @@ public class ModeTests : GameTest
         Engine.Run(0.3f);
     }
 
+    // Quits from the pause menu to the main menu.
+    static void Quit()
+    {
+        Press("KeyboardPause");
+        Click("QuitButton");
+        Engine.Run(1);
+    }
+
     static int[] Scores(MovePlayer[] players) => players.Select(p => p.Score.Score).ToArray();
 
     static List<Dictionary<string, object>> Sent(string name) =>
@@ -198,9 +206,7 @@ public class ModeTests : GameTest
     public void QuittingAMatchSendsTheMatchRoundAndSessionEvents()
     {
         StartMatch(2, "TeamButton");
-        Press("KeyboardPause");
-        Click("QuitButton");
-        Engine.Run(1);
+        Quit();
 
         Dictionary<string, object> match = Assert.Single(Sent("match_results"));
         Assert.Equal("N/A", match["winning_team"]);
@@ -223,9 +229,7 @@ public class ModeTests : GameTest
         Load(Scenes.Lobby);
         Press("KeyboardJump1");
         Load(Scenes.Challenge);
-        Press("KeyboardPause");
-        Click("QuitButton");
-        Engine.Run(1);
+        Quit();
         MovePlayer[] p = StartMatch(2, "TeamButton");
         p[0].Score.IncreaseScore(3, p[0], false);
         Engine.Run(8);
@@ -233,6 +237,25 @@ public class ModeTests : GameTest
         Assert.Single(Sent("challenge_stage_results"));
         Assert.Equal("score", Assert.Single(Sent("match_results"))["win_method"]);
         Assert.Equal(1, Assert.Single(Sent("round_results"))["matches_in_round"]);
+    }
+
+    [Fact]
+    public void TheSpecialFishWaitIsCountedPerMatch()
+    {
+        MovePlayer[] p = StartMatch(2, "TeamButton");
+        Give(p[0], Kind.normal);
+        p[0].transform.position = new Vector3(7, -1.5f, 0);
+        Engine.Run(0.1f);
+        Press("KeyboardInteract1");
+        Engine.Run(2.5f);
+        Press("KeyboardInteract1");
+        Quit();
+        StartMatch(2, "TeamButton");
+        Quit();
+
+        List<Dictionary<string, object>> sent = Sent("special_fish_data");
+        Assert.True((float)sent[0]["average_wait"] > 0);
+        Assert.Equal(0f, sent[1]["average_wait"]);
     }
 
     [Theory]
