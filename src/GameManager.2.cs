@@ -129,7 +129,7 @@ public class GameManager : MonoBehaviour
                 }
                 else if (playerSpawnPoints[p].transform.position.x <= 0.0f)
                 {
-                    this.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
+                    playerInstance.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
                     playerNumberImage.playerNumberImage.transform.localScale = playerInstance.transform.localScale;
                 }
 
