@@ -114,10 +114,15 @@ public class SinglePlayerLobbyManager : MonoBehaviour
     }
     /// <summary>
     /// Needs at least four animator controllers in playerAnimatorController, or indexing Cats
-    /// throws.
+    /// throws. The list outlives the scene, so a later visit keeps its four entries and the cats
+    /// picked in them.
     /// </summary>
     internal static void InitListOfChars()
     {
+        if (GlobalVars.cats.Count > 0)
+        {
+            return;
+        }
         GlobalVars.cats.Add(new CatPlayer("P1", GlobalVars.Cats[0]));
         GlobalVars.cats.Add(new CatPlayer("P2", GlobalVars.Cats[1]));
         GlobalVars.cats.Add(new CatPlayer("P3", GlobalVars.Cats[2]));
