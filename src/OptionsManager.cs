@@ -59,9 +59,14 @@ public class OptionsManager : MonoBehaviour
         {
             isFullScreen = false;
         }
-        // Index 1 requires at least two configured resolutions. This only selects and displays a
-        // resolution; the screen itself changes only in Apply.
+        // Selects the screen's resolution (the saved one, once loaded) where the list has it, else
+        // index 1, which requires at least two configured resolutions. This only selects and
+        // displays a resolution; the screen itself changes only in Apply.
         resolutionIndex = 1;
+        for (int i = 0; i < resolutionWidths.Count; i++)
+        {
+            if (resolutionWidths[i] == Screen.width && resolutionHeights[i] == Screen.height) resolutionIndex = i;
+        }
         SetResolution();
     }
 
