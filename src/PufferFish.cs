@@ -178,7 +178,7 @@ public class PufferFish : MonoBehaviour, iFish
             //and if the player hit doesnt have armor, if they do, its counts as
             //a team hit so no stun.
 
-            if (hitPlayerTeam.myTeam != teamOfFish && playerHealth.PlayerIsInvincible == false && icedPlayer.IceBlocksCreated.Count <= 0)
+            if (!hasBlownUp && hitPlayerTeam.myTeam != teamOfFish && playerHealth.PlayerIsInvincible == false && icedPlayer.IceBlocksCreated.Count <= 0)
             {
                 playerKnockBack.DoHitStun(hitStunTimer, hitStunDistance, isOnLeftSide, 0, PlayerThatThrewFish, hitStop);
                 StartCoroutine(BlowUp());

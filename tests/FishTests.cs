@@ -242,6 +242,19 @@ public class FishTests : GameTest
         Assert.Equal(armourLeft, Of<IceBlockManager>(p2).IceBlocksCreated.Count);
     }
 
+    [Fact]
+    public void ARivalStepsOnAPufferThatHasBlownWithoutASecondBlast()
+    {
+        Match();
+        Give(p1, FishKind.pufferFish);
+        Press("KeyboardThrow1");
+        Land(Thrown<PufferFish>(), 1);
+        Engine.Run(0.7f);
+        p2.transform.position = new Vector3(1, -1.5f, 0);
+        Engine.Run(0.5f);
+        Assert.Equal(100, Health(p2));
+    }
+
     [Theory]
     [InlineData(1.5f, 0)]
     [InlineData(2.5f, 1)]
