@@ -111,13 +111,12 @@ public class IcecreamFish : MonoBehaviour, iFish
 
     private void OnTriggerEnter2D(Collider2D collision)
     {
-        // Enter and Stay triggers are both handled, but the trap does not check armed, so it can
-        // also freeze a player in flight.
+        // Enter and Stay triggers are both handled; only an armed trap freezes.
         if (collision.tag == "Player")
         {
             MovePlayer playerMove = collision.GetComponentInParent<MovePlayer>();
             PlayerHealth health = collision.GetComponentInChildren<PlayerHealth>();
-            if (playerMove.myTeam != teamOfFish && !health.PlayerIsInvincible)
+            if (armed && playerMove.myTeam != teamOfFish && !health.PlayerIsInvincible)
             {
                 StartCoroutine(FreezePlayer(playerMove));
                 collision.GetComponentInParent<PlayerKnockBack>().DoFreeze(freezeTime);
@@ -131,7 +130,7 @@ public class IcecreamFish : MonoBehaviour, iFish
         {
             MovePlayer playerMove = collision.GetComponentInParent<MovePlayer>();
             // Stay skips the invincibility check that Enter makes.
-            if (playerMove.myTeam != teamOfFish)
+            if (armed && playerMove.myTeam != teamOfFish)
             {
                 StartCoroutine(FreezePlayer(playerMove));
                 collision.GetComponentInParent<PlayerKnockBack>().DoFreeze(freezeTime);

@@ -308,6 +308,8 @@ public class FishTests : GameTest
         Give(p1, FishKind.icecreamFish);
         Press("KeyboardThrow1");
         Land(Thrown<IcecreamFish>(), p2.transform.position.x);
+        Assert.Equal(MovePlayer.PlayerState.normal, p2._currentPlayerState);
+        Engine.Run(0.4f);
         Assert.Equal(MovePlayer.PlayerState.frozen, p2._currentPlayerState);
         Engine.Run(2.1f);
         Assert.Equal(MovePlayer.PlayerState.normal, p2._currentPlayerState);
