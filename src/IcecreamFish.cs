@@ -129,8 +129,8 @@ public class IcecreamFish : MonoBehaviour, iFish
         if (collision.tag == "Player")
         {
             MovePlayer playerMove = collision.GetComponentInParent<MovePlayer>();
-            // Stay skips the invincibility check that Enter makes.
-            if (armed && playerMove.myTeam != teamOfFish)
+            PlayerHealth health = collision.GetComponentInChildren<PlayerHealth>();
+            if (armed && playerMove.myTeam != teamOfFish && !health.PlayerIsInvincible)
             {
                 StartCoroutine(FreezePlayer(playerMove));
                 collision.GetComponentInParent<PlayerKnockBack>().DoFreeze(freezeTime);

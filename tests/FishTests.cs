@@ -327,6 +327,18 @@ public class FishTests : GameTest
     }
 
     [Fact]
+    public void AnArmedIcecreamSparesAnInvincibleRivalStandingInIt()
+    {
+        Match();
+        Of<PlayerHealth>(p2).PlayerIsInvincible = true;
+        Give(p1, FishKind.icecreamFish);
+        Press("KeyboardThrow1");
+        Land(Thrown<IcecreamFish>(), p2.transform.position.x);
+        Engine.Run(0.5f);
+        Assert.Equal(MovePlayer.PlayerState.normal, p2._currentPlayerState);
+    }
+
+    [Fact]
     public void AFishOnTheTeamShrineBecomesASpecialFishToTakeAfterTwoSeconds()
     {
         Match();
