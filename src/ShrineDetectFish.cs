@@ -68,8 +68,7 @@ public class ShrineDetectFish : MonoBehaviour
         //when shrine detects the player enter..
         if (collision.gameObject.tag == "Player")
         {
-            // These are cached from whichever player touched the trigger last; only pondScript is
-            // read later, by CheckIfInteractWithShrine.
+            // These are cached from whichever player touched the trigger last.
             hasFishScript = collision.GetComponent<PlayerHasFishManager>();
             iconScript = collision.GetComponentInChildren<ImageActive>();
             MovePlayer moveScript = collision.GetComponent<MovePlayer>();
@@ -174,7 +173,7 @@ public class ShrineDetectFish : MonoBehaviour
             {
                 // The buffer runs before handing over the fish so the same press doesn't also
                 // trigger eating at the pond.
-                StartCoroutine(pondScript.BufferSoNoEat());
+                StartCoroutine(collision.GetComponent<GetFishAtPond>().BufferSoNoEat());
                 GivethFish(fishScript);
 
             }

@@ -372,7 +372,7 @@ public class FishTests : GameTest
     }
 
     [Fact]
-    public void AFishLaidOnTheShrineLeavesTheLayersPawsNotARivalsThere()
+    public void BesideARivalTheShrineTakesTheLayersFishAndItsTakerDoesNotEatTheSpecialFish()
     {
         Match();
         Give(p1, FishKind.normal);
@@ -382,6 +382,9 @@ public class FishTests : GameTest
         Press("KeyboardInteract1");
         Assert.False(Of<PlayerHasFishManager>(p1).playerHasFish);
         Assert.True(Of<PlayerHasFishManager>(p2).playerHasFish);
+        Engine.Run(2.1f);
+        Hold(1.6f, "KeyboardInteract1");
+        Assert.True(Of<PlayerHasFishManager>(p1).playerHasFish);
     }
 
     [Fact]
