@@ -131,9 +131,9 @@ public class OneFishShrine : ChallengeListener
         if (Input.GetButtonDown(shrinePlaceButton) && playerMovement._currentPlayerState == MovePlayer.PlayerState.normal)
         {
             PlayerHasFishManager playerFishScript = collision.GetComponent<PlayerHasFishManager>();
-            if (SpecialFishIsOnShrine && !hasFishScript.playerHasFish)
+            if (SpecialFishIsOnShrine && !playerFishScript.playerHasFish)
             {
-                StartCoroutine(pondScript.BufferSoNoEat());
+                StartCoroutine(collision.GetComponent<GetFishAtPond>().BufferSoNoEat());
                 GivethOneFish(playerFishScript);
             }
         }

@@ -422,6 +422,18 @@ public class FishTests : GameTest
             ? new[] { FishKind.swordFish, FishKind.pufferFish, FishKind.icecreamFish } : new[] { kind });
     }
 
+    [Fact]
+    public void AHolderKeepsItsFishAtTheOneFishShrineBesideAnEmptyHandedRivalSwinging()
+    {
+        Match("FFAButton");
+        p1.transform.position = p2.transform.position = new Vector3(7, -1.5f, 0);
+        Give(p1, FishKind.normal);
+        Engine.Run(0.1f);
+        Press("KeyboardThrow2");
+        Press("KeyboardInteract1");
+        Assert.Equal(FishKind.normal, Of<PlayerHasFishManager>(p1).fishType);
+    }
+
     [Theory]
     [InlineData(FishKind.swordFish, 1.1f, 1.2f, 1)]
     [InlineData(FishKind.pufferFish, 1, 1, 0)]
