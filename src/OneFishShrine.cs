@@ -154,6 +154,7 @@ public class OneFishShrine : ChallengeListener
 
     IEnumerator FishOnShrineCooldown()
     {
+        lastGaveFish = Time.time; // so Update starts no second spawn before this one shows its fish
         yield return new WaitForEndOfFrame(); // we need a bit of a framerate gap before we re-spawn
         activeFishType = fishTypeOnShrine;
         if(activeFishType == PlayerHasFishManager.Fish.none) // No fish set, so pick one at random

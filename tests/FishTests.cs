@@ -409,7 +409,8 @@ public class FishTests : GameTest
     public void TheOneFishShrineOffersItsFishAgainAfterItsWait(FishKind kind)
     {
         Match("FFAButton");
-        UnityEngine.Object.FindObjectOfType<OneFishShrine>().SetSerialized("fishTypeOnShrine", kind);
+        OneFishShrine shrine = UnityEngine.Object.FindObjectOfType<OneFishShrine>();
+        shrine.SetSerialized("fishTypeOnShrine", kind);
         WalkTo(p1, 7);
         Press("KeyboardInteract1");
         PlayerHasFishManager fish = Of<PlayerHasFishManager>(p1);
@@ -420,6 +421,8 @@ public class FishTests : GameTest
         Assert.True(fish.playerHasFish);
         Assert.Contains(fish.fishType, kind == FishKind.none
             ? new[] { FishKind.swordFish, FishKind.pufferFish, FishKind.icecreamFish } : new[] { kind });
+        // Each offer shows its fish once.
+        Assert.Equal(2, new[] { "Sword", "Puffer", "IceCream" }.Sum(shrine.GetComponent<Animator>().TriggerCount));
     }
 
     [Fact]
