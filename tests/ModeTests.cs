@@ -273,4 +273,18 @@ public class ModeTests : GameTest
         Assert.Equal(paused ? 0 : 1, Time.timeScale);
         Assert.Equal(paused, GameObject.Find("PausePanel") != null);
     }
+
+    [Fact]
+    public void AScoredFishStartsTheTeamPowerupOnceOnEachTeammate()
+    {
+        MovePlayer[] p = StartMatch(4, "TeamButton");
+        Walk(1, 1, 1.5f);
+        Give(p[0], Kind.normal);
+        Engine.Step();
+        Press("KeyboardInteract1");
+        foreach (MovePlayer m in new[] { p[0], p[3] })
+        {
+            Assert.Single(m.GetComponentsInChildren<ParticleSystem>(), e => e.name.StartsWith("NormalFishPowerupEffect"));
+        }
+    }
 }
