@@ -33,7 +33,7 @@ public class IceBlockManager : MonoBehaviour
                 Destroy(IceBlocksCreated[0], .1f);
                 ParticleSystem particleInstance = Instantiate(particles, IceBlocksCreated[0].transform.position, Quaternion.identity);
                 IceBlocksCreated.RemoveAt(0);
-                Destroy(particleInstance, 2);
+                Destroy(particleInstance.gameObject, 2);
             }
         }
     }
