@@ -35,6 +35,7 @@ public class ShrineDetectFish : MonoBehaviour
     public bool SpecialFishIsOnShrine { get => specialFishIsOnShrine; set => specialFishIsOnShrine = value; }
 
     private bool playerIsInRange;
+    private bool fishIsBeingSummoned;
     PlayerHasFishManager.Fish fishTypeOnShrine;
     Collider2D playerInRangeCollider;
 
@@ -111,7 +112,7 @@ public class ShrineDetectFish : MonoBehaviour
         }
 
         //To give fish to a shrine with any player
-        if (collision.gameObject.tag == "Fish" && collision.gameObject.GetComponent<iFish>().fishType == PlayerHasFishManager.Fish.normal && !SpecialFishIsOnShrine && !collision.GetComponent<iFish>().HasBeenScored)
+        if (collision.gameObject.tag == "Fish" && collision.gameObject.GetComponent<iFish>().fishType == PlayerHasFishManager.Fish.normal && !SpecialFishIsOnShrine && !fishIsBeingSummoned && !collision.GetComponent<iFish>().HasBeenScored)
         {
             //to let the ground(gameObject) know it hit the fish.
             collision.GetComponent<iFish>().HasBeenScored = true;
@@ -163,7 +164,7 @@ public class ShrineDetectFish : MonoBehaviour
         {
             PlayerHasFishManager fishScript = collision.GetComponent<PlayerHasFishManager>();
             // justPickedUpFish stops the same press that picked the fish up from also placing it.
-            if (fishScript.fishType == PlayerHasFishManager.Fish.normal && fishScript.playerHasFish && !SpecialFishIsOnShrine && !fishScript.justPickedUpFish)
+            if (fishScript.fishType == PlayerHasFishManager.Fish.normal && fishScript.playerHasFish && !SpecialFishIsOnShrine && !fishIsBeingSummoned && !fishScript.justPickedUpFish)
             {
                 fishScript.playerHasFish = false;
                 StartCoroutine(FishOnShrineCooldown());
@@ -199,6 +200,7 @@ public class ShrineDetectFish : MonoBehaviour
 
     private IEnumerator FishOnShrineCooldown()
     {
+        fishIsBeingSummoned = true;
         animator.SetBool("FishOnShrine", true);
 
 
@@ -234,6 +236,7 @@ public class ShrineDetectFish : MonoBehaviour
         // The 2 second wait keeps the fish from being taken while the summon animation plays.
         yield return new WaitForSeconds(2f);
 
+        fishIsBeingSummoned = false;
         SpecialFishIsOnShrine = true;
         confettiParticles.Play();
     }
