@@ -272,6 +272,7 @@ public class PlayerHealth : MonoBehaviour
 
                 damageShowTimer = damageShowTime;
                 healthBarFadeTimer = showHealthTime;
+                isHealing = false;
                 currentHealth -= value;
                 attackScript.ResetCombo();
                 playerIconScript.TurnInteractImageOff();
@@ -295,6 +296,7 @@ public class PlayerHealth : MonoBehaviour
                 //so spike traps can still kill
                 damageShowTimer = damageShowTime;
                 healthBarFadeTimer = showHealthTime;
+                isHealing = false;
                 currentHealth -= value;
                 attackScript.ResetCombo();
                 playerIconScript.TurnInteractImageOff();

@@ -368,6 +368,15 @@ public class PlayerTests : GameTest
         Assert.Equal(MovePlayer.PlayerState.normal, p[1]._currentPlayerState);
         Engine.Run(4);
         Assert.Equal(0, bars[1].color.a);
+
+        // Hit again while the bars still catch up with a heal, the bars settle on the health left.
+        Give(p[1], Kind.starFish);
+        Hold(1.4f, "KeyboardInteract2");
+        Face(p[0], -1, p[1]);
+        Press("KeyboardSlap1");
+        Engine.Run(1.5f);
+        Assert.Equal((90, 0.9f), (Health(p[1]), bars[1].fillAmount));
+        Assert.Equal(0.9f, bars[2].fillAmount, 0.02f);
     }
 
     // A hit beyond the rival's health launches it out in slow motion; the knock-out counts only when
