@@ -116,6 +116,8 @@ public class HUDHealth : MonoBehaviour
     {
         //Set the time for damage to register on the UI
         damageShowTimer = damageShowTime;
+        //Damage ends a heal still catching up, so the damage fill shrinks to the new health
+        isHealing = false;
         //Decrease the player's currentHealth by the value parameter
         currentHealth -= value;
         //updating the currentHealth

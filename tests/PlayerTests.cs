@@ -377,6 +377,7 @@ public class PlayerTests : GameTest
         Engine.Run(1.5f);
         Assert.Equal((90, 0.9f), (Health(p[1]), bars[1].fillAmount));
         Assert.Equal(0.9f, bars[2].fillAmount, 0.02f);
+        Assert.Equal(0.9f, hud[1].fillAmount, 3);
     }
 
     // A hit beyond the rival's health launches it out in slow motion; the knock-out counts only when
