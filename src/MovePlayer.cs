@@ -175,7 +175,7 @@ public class MovePlayer : MonoBehaviour
         if (controller.myController == ConnectControllers.ControllerList.keyboard1 ||
             controller.myController == ConnectControllers.ControllerList.keyboard2)
         {
-            dir = new Vector2(horizontalAxisValue, Input.GetAxis("Vertical"));
+            dir = new Vector2(horizontalAxisValue, -Input.GetAxis(controller.verticalAxisName));
         }
         else
         {

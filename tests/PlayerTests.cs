@@ -67,6 +67,16 @@ public class PlayerTests : GameTest
         return set.Contains((a, b)) || set.Contains((b, a));
     }
 
+    // Holds the slap with an eel while aiming with an axis, then lets go of both.
+    static void LaunchEel(string slap, string axis, float value)
+    {
+        Input.SetButton(slap, true);
+        Input.SetAxis(axis, value);
+        Engine.Run(1.2f);
+        Input.SetButton(slap, false);
+        Input.SetAxis(axis, 0);
+    }
+
     [Theory]
     [InlineData("KeyboardJump1", "", ConnectControllers.ControllerList.keyboard1, "KeyboardHorizontal1", "KeyboardHorizontal1", "KeyboardSlap1", "Keyboard1")]
     [InlineData("KeyboardJump2", "", ConnectControllers.ControllerList.keyboard2, "KeyboardHorizontal2", "KeyboardHorizontal2", "KeyboardSlap2", "Keyboard2")]
@@ -221,12 +231,21 @@ public class PlayerTests : GameTest
         Give(p[0], Kind.eel);
         Face(p[0], -1, p[1]);
         p[1].transform.position += new Vector3(-1, 0);
-        Input.SetButton("KeyboardSlap1", true);
-        Axis(p[0], -1, 1.2f);
-        Input.SetButton("KeyboardSlap1", false);
+        LaunchEel("KeyboardSlap1", "KeyboardHorizontal1", -1);
         Engine.Run(0.2f);
         Assert.Equal((90, MovePlayer.PlayerState.stunned), (Health(p[1]), p[1]._currentPlayerState));
         Assert.True(p[0].transform.position.x < p[1].transform.position.x);
+    }
+
+    // Up on the second keyboard (its own vertical axis, negative) aims the launch up.
+    [Fact]
+    public void TheSecondKeyboardPlayerAimsItsEelLaunchWithItsOwnKeys()
+    {
+        MovePlayer p = Match()[1];
+        Give(p, Kind.eel);
+        LaunchEel("KeyboardSlap2", "KeyboardJumpDown2", -1);
+        Engine.Run(0.1f);
+        Assert.True(Velocity(p).y > 0 && p.transform.position.y > 0);
     }
 
     [Theory]
