@@ -65,7 +65,7 @@ public class DrawLines : MonoBehaviour
   public void CastForDamage(Vector3 previous, MovePlayer.Team team)
   {
     // Cast for all colliders on the player layer between locations
-    RaycastHit2D[] hitObjects = Physics2D.LinecastAll(previous, new Vector3(transform.position.x * distanceMultiplier, transform.position.y * distanceMultiplier),
+    RaycastHit2D[] hitObjects = Physics2D.LinecastAll(previous, previous + (transform.position - previous) * distanceMultiplier,
       playerMask);
 
     // Loop all hitColliders and check their tag

@@ -842,8 +842,8 @@ public class MovePlayer : MonoBehaviour
         ReturnToDefaultGravity();
         // The state is forced back to normal, whatever state the player entered during the wait.
         _currentPlayerState = PlayerState.normal;
-        // Damage is cast along the path from the launch start stored in lastPos to the current
-        // position.
+        // Damage is cast along the path from the launch start stored in lastPos through the
+        // current position.
         draw.CastForDamage(lastPos, myTeam);
     }
 

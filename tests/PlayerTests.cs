@@ -248,6 +248,27 @@ public class PlayerTests : GameTest
         Assert.True(Velocity(p).y > 0 && p.transform.position.y > 0);
     }
 
+    // In the fish basket challenge (door 2) a launch straight down lands beside the dummy: its
+    // damage line runs along the flight and spares it.
+    [Fact]
+    public void EelLaunchDamagesOnlyAlongItsFlight()
+    {
+        Load(Scenes.Lobby);
+        Press("KeyboardJump1");
+        Object.FindObjectOfType<MovePlayer>().transform.position = new Vector3(4, -1.5f);
+        Engine.Run(0.04f);
+        Press("KeyboardInteract1");
+        Engine.Run(2.2f);
+        MovePlayer[] all = (MovePlayer[])Object.FindObjectsOfType(typeof(MovePlayer));
+        MovePlayer p = all.First(m => m.controllable), dummy = all.First(m => !m.controllable);
+        Give(p, Kind.eel);
+        p.transform.position = new Vector3(-12, 10);
+        dummy.transform.position = new Vector3(-14.2f, -1.5f);
+        LaunchEel("KeyboardSlap1", "KeyboardJumpDown1", 1);
+        Engine.Run(0.4f);
+        Assert.Equal((-12, -1.5f, 100), (p.transform.position.x, p.transform.position.y, Health(dummy)));
+    }
+
     [Theory]
     [InlineData(Kind.normal, "KoiSlap")]
     [InlineData(Kind.swordFish, "SwordSlap")]
