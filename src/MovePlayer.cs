@@ -569,7 +569,7 @@ public class MovePlayer : MonoBehaviour
 
         if (!IsOnGround)
         {
-            if (_currentPlayerState != MovePlayer.PlayerState.attacking || _currentPlayerState != MovePlayer.PlayerState.parrying || _currentPlayerState != MovePlayer.PlayerState.launched)
+            if (_currentPlayerState != MovePlayer.PlayerState.attacking && _currentPlayerState != MovePlayer.PlayerState.parrying && _currentPlayerState != MovePlayer.PlayerState.launched)
             {
                 UpdateJumpingState();
             }
