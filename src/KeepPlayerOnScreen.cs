@@ -49,6 +49,6 @@ public class KeepPlayerOnScreen : MonoBehaviour {
     onScreenPos.y = Mathf.Clamp(transform.position.y, movementRangeMin.y, movementRangeMax.y + 0.8f);
 
     //move the player to reflect that 
-    transform.Translate(onScreenPos - transform.position);
+    transform.position = onScreenPos;
   }
 }

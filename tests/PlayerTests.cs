@@ -196,6 +196,10 @@ public class PlayerTests : GameTest
         Assert.Equal(8.39f, p.transform.position.x, 2);
         // Dropped to the floor below.
         Assert.Equal(-1.5f, p.transform.position.y);
+        // Turned, the player is still held at the edge.
+        p.transform.rotation = Quaternion.Euler(0, 0, 180);
+        Axis(p, 1, 0.5f);
+        Assert.Equal(8.39f, p.transform.position.x, 2);
     }
 
     [Fact]
