@@ -62,6 +62,9 @@ public class PlayerNumberTimer : MonoBehaviour
             playerNumberImage.color = c;
             yield return new WaitForEndOfFrame();
         }
+        Color faded = playerNumberImage.color;
+        faded.a = 0;
+        playerNumberImage.color = faded;
     }
     public void TurnOn()
     {
