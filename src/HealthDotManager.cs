@@ -65,6 +65,7 @@ public class HealthDotManager : MonoBehaviour
                 healthDots[0].gameObject.SetActive(true);
                 break;
             case 0:
+                healthDots[0].gameObject.SetActive(false);
                 // The flag keeps the per-frame check from starting a new respawn coroutine each
                 // frame while waiting.
                 if(!playerIsRespawning)
