@@ -107,9 +107,9 @@ public class MovePlayer : MonoBehaviour
     bool canDashRight;
 
     [SerializeField]
-    Color orangeTeam = new Color(255, 145, 102, 255);
+    Color orangeTeam = new Color32(255, 145, 102, 255);
     [SerializeField]
-    Color blueTeam = new Color(68, 72, 131, 255);
+    Color blueTeam = new Color32(68, 72, 131, 255);
     bool coroutineStarted;
     [Space, Header("Polish and Particles"), SerializeField]
     Color dashColor;
@@ -290,7 +290,7 @@ public class MovePlayer : MonoBehaviour
                 dashColor = blueTeam;
                 break;
             default:
-                dashColor = new Color(90, 38, 94, 255);
+                dashColor = new Color32(90, 38, 94, 255);
                 break;
         }
 
