@@ -155,10 +155,10 @@ public class HUDHealth : MonoBehaviour
     private void UpdateSliderForHeal()
     {
         //if the player exceeds max health when they're healing
-        if (currentHealth > 100)
+        if (currentHealth > maxHealth)
         {
             //set the health to be equal to the max health
-            currentHealth = 100;
+            currentHealth = maxHealth;
         }
         //calculate the UI to reflect the health
         damageImage.fillAmount = currentHealth / 100f;

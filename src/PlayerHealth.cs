@@ -248,7 +248,7 @@ public class PlayerHealth : MonoBehaviour
         {
             HudHealthScript.AddHealth(value);
         }    
-        // Health may briefly exceed 100 here; UpdateSliderForHeal clamps it.
+        // Health may briefly exceed maxHealth here; UpdateSliderForHeal clamps it.
         currentHealth += value;
         damageShowTimer = damageShowTime;
         healthBarFadeTimer = showHealthTime;
@@ -384,10 +384,9 @@ public class PlayerHealth : MonoBehaviour
     }
     void UpdateSliderForHeal()
     {
-        // Clamps to 100, not maxHealth.
-        if (currentHealth > 100)
+        if (currentHealth > maxHealth)
         {
-            currentHealth = 100;
+            currentHealth = maxHealth;
         }
 
         damageImage.fillAmount = currentHealth / 100f; 
