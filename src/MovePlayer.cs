@@ -648,7 +648,7 @@ public class MovePlayer : MonoBehaviour
         // Platforms stay off for the whole launch so the player can pass through them. LaunchWait
         // turns them back on.
         fall.TurnOffAllPlatforms();
-        StartCoroutine(LaunchWait(isFullLaunch));
+        StartCoroutine(LaunchWait(isFullLaunch, recoveryTime));
     }
 
     void RigidbodyDrag(float x)
@@ -793,12 +793,11 @@ public class MovePlayer : MonoBehaviour
         canMove = true;
     }
 
-    IEnumerator LaunchWait(bool isFullLaunch)
+    IEnumerator LaunchWait(bool isFullLaunch, float recoveryTime)
     {
-        // Drag eases from 14 to 0 over 0.8 s, which outlasts the 0.3 s recovery. The launched
-        // player keeps slowing after control returns.
+        // Drag eases from 14 to 0 over 0.8 s, which outlasts the eel's 0.3 s recovery. The
+        // launched player keeps slowing after control returns.
         DOVirtual.Float(14, 0, 0.8f, RigidbodyDrag);
-        float recoveryTime = 0.3f;
 
         StartCoroutine(GroundDash());
         audioManager.PlaySound("Thunderclap");
