@@ -294,6 +294,11 @@ public class PlayerHealth : MonoBehaviour
             if(value > 500)
             {
                 //so spike traps can still kill
+                if(GlobalVars.isSinglePlayer == false)
+                {
+                    HudHealthScript.DecreaseHealth(value);
+                }
+
                 damageShowTimer = damageShowTime;
                 healthBarFadeTimer = showHealthTime;
                 isHealing = false;
