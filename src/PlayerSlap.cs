@@ -320,6 +320,10 @@ public class PlayerSlap : MonoBehaviour
                 offset *= -1;
             }
         }
+        else if (!hasFishScript.isFacingRight)
+        {
+            offset *= -1;
+        }
 
         for (int i = 0; i < shurikenAmount; i++)
         {
