@@ -326,7 +326,7 @@ public class PlayerTests : GameTest
         }
         else
         {
-            p[1].GetComponent<PlayerSlap>().AddBursts(1);
+            p[1].GetComponent<PlayerSlap>().AddBursts(2);
         }
         Press("KeyboardSlap1");
         if (!parry)
@@ -339,6 +339,8 @@ public class PlayerTests : GameTest
         Assert.Equal(clip, Anim(p[1]).LastPlayed);
         Assert.Equal((rivalHealth, 90), (Health(p[1]), Health(p[0])));
         Assert.Equal(11, Mathf.Abs(Velocity(p[0]).x));
+        // One press bursts once and keeps the second charge.
+        Assert.Equal(parry ? 0 : 1, p[1].GetComponent<PlayerSlap>().activeBurstCount);
     }
 
     [Fact]
