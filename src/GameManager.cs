@@ -1,94 +1,196 @@
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
-//can hold multiple arguments being passed to it when subscribing to events
-public class CatPlayer
+/// <summary>
+/// Spawns each joined player into the stage with a badge, character, team, controller and spawn
+/// point, then declares the winner when only one player is left.
+/// </summary>
+public class GameManager : MonoBehaviour
 {
-    public CatPlayer(string newName, RuntimeAnimatorController newController)
-    {
-        Name = newName;
-        controller = newController;
-    }
+   [SerializeField]
+   private GameObject playerPrefab;
+   [SerializeField]
+   private Transform[] playerSpawnPoints;
+   [SerializeField]
+   private Sprite[] teamNumberSprites;
+   [SerializeField]
+   private Sprite[] ffaNumberSprites;
+   [SerializeField]
+   private Sprite ps4Icon;
+   [SerializeField]
+   private Sprite xboxIcon;
+   /// <summary>
+   /// Element order has to follow the tooltip, with the blank one first.
+   /// </summary>
+   [Tooltip("Blank, then Nekuro, then Hacky, then Napoleon")]
+   [SerializeField]
+   private RuntimeAnimatorController[] animatorControllers;
 
-    public string Name { get; set; }
-    public RuntimeAnimatorController controller { get; set; }
-}
+   private PlayerCam playerCamScript;
 
-public static class GlobalVars
-{
-    public static int numOfControllers = 0;
-    public static bool startWinState = false;
-    //maybe not 100% neccesary, but for readability
-    public static GameObject WinningPlayer = null;
-    public static bool isSelfScore = false;
-    public static bool leftTeamWin = false;
-    public static bool rightTeamWin = false;
-    public static bool isJoinScreen = false;
-    public static bool hasRunSplashScreen = false;
-    public static bool isFreeForAll = false;
-    public static bool isSinglePlayer = false;
-    public static MovePlayer.Team winningTeamFFA = MovePlayer.Team.orange;
+   [SerializeField]
+   private GameObject levelLeafParticles;
+   [SerializeField]
+   private GameObject audioPrefab;
+   [SerializeField]
+   private int maxScoreToWin;
 
-    public static void SaveOptions(bool fullscreen, int resWidth, int resHeight, float musicMultiplier, float sfxMultiplier)
-    {
-        save = save.CreateSaveGameObject(fullscreen, resWidth, resHeight, musicMultiplier, sfxMultiplier);
-        save.SaveOptions(save);
-    }
+   /// <summary>
+   /// The win state is only triggered once, even though Update keeps seeing a single player on
+   /// every frame.
+   /// </summary>
+   private bool pleaseDontMakeInfiniteStars;
 
-    public static void LoadOptions()
-    {
-        save.LoadOptions();
-    }
+   private GameObject playerInstance;
+   private Image image;
+   private MovePlayer moveScript;
+   private int sdPlayers;
+   private ImageActive playerNumberImage;
+   private InitializeHuds hud;
+   private int numOfControllersJoined;
 
-    public static bool suddenDeath = false;
+   private void Awake()
+   {
+     //Instantiate audio manager if there isn't one in the scene yet.
+     if(AudioManager.instance== null)
+     {
+        Instantiate(audioPrefab);
+     }
 
-    public static bool[] tiedPlayers = new bool[4];
+      // Found before SpawnPlayers, and used for the countdown once setup is done.
+      playerCamScript = Camera.main.GetComponentInChildren<PlayerCam>();
+      GlobalVars.isJoinScreen = false;
+      numOfControllersJoined = GlobalVars.numOfControllers;
+      
+      //Set up things.
+      SpawnPlayers();
+      // Has to run after SpawnPlayers, because it reads the list that spawning fills.
+      IgnoreCollisions();
+      hud = GetComponent<InitializeHuds>();
+      hud.Initialize();
 
-    //a list of all players that may play that is made in and used by JoinScreen
-    public static List<int> playerInts = new List<int>();
+      //Start counting down for round start.
+      StartCoroutine(playerCamScript.StartFightCountDown());
+   }
 
-    public static List<CatPlayer> cats = new List<CatPlayer>();
+   private void SpawnPlayers()
+   {
+        // Slot p is used to index spawn points, badge sprites, character choices and tied players,
+        // so each of those arrays needs an entry for every joined controller.
+        for(int p = 0; p < numOfControllersJoined; p++)
+        {
+            // In sudden death only the tied players are spawned, while each one keeps its original
+            // slot and spawn point.
+            if (!GlobalVars.suddenDeath || GlobalVars.tiedPlayers[p])
+            {
+                playerInstance = Instantiate(playerPrefab, playerSpawnPoints[p].transform.position, playerPrefab.transform.rotation);
+                playerNumberImage = playerInstance.GetComponentInChildren<ImageActive>();
 
-    public static List<RuntimeAnimatorController> Cats = new List<RuntimeAnimatorController>();
+                //Apply team player number to instantiated player.
+                if (!GlobalVars.isFreeForAll) playerNumberImage.playerNumberImage.sprite =
+                        teamNumberSprites[p];
+                else playerNumberImage.playerNumberImage.sprite = ffaNumberSprites[p];
 
-    //use this list in LevelCreation to spawn in the players 
-    public static List<GameObject> players = new List<GameObject>();
+                //Apply correct player model.
+                playerInstance.GetComponent<Animator>().runtimeAnimatorController = GlobalVars.cats[p].controller;
 
-    //a list af all player controllers used during the most recently played game.
-    //used in PlayerWinState to reinstantiate prefabs
-    public static List<ConnectControllers> playerControllers = new List<ConnectControllers>();
+                //Apply player team.
+                moveScript = playerInstance.GetComponent<MovePlayer>();
+                if (!GlobalVars.isFreeForAll)
+                {
+                    // In team play, slots 1 and 2 are orange and slots 0 and 3 are blue, which the
+                    // analytics team sums rely on.
+                    if (p == 1 || p == 2)
+                        playerInstance.GetComponent<MovePlayer>().myTeam = MovePlayer.Team.orange;
+                    else if (p == 0 || p == 3)
+                        playerInstance.GetComponent<MovePlayer>().myTeam = MovePlayer.Team.blue;
+                }
+                else
+                {
+                    // In free-for-all each slot gets its own team value, so the winner can be told
+                    // apart by team alone.
+                    MovePlayer.Team assignTeam = MovePlayer.Team.orange;
+                    switch (p)
+                    {
+                        case 0: assignTeam = MovePlayer.Team.blue; break;
+                        case 1: assignTeam = MovePlayer.Team.orange; break;
+                        case 2: assignTeam = MovePlayer.Team.orangetwo; break;
+                        case 3: assignTeam = MovePlayer.Team.bluetwo; break;
+                    }
+                    playerInstance.GetComponent<MovePlayer>().myTeam = assignTeam;
+                }
 
-    public static Save save = new Save();
+                //Flip characters right depending on spawn location.
+                if (playerSpawnPoints[p].transform.position.x > 0.0f)
+                {
+                    playerInstance.transform.localScale = new Vector3(-1.0f, 1.0f, 1.0f);
+                    playerNumberImage.playerNumberImage.transform.localScale = playerInstance.transform.localScale;
+                }
+                else if (playerSpawnPoints[p].transform.position.x <= 0.0f)
+                {
+                    playerInstance.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
+                    playerNumberImage.playerNumberImage.transform.localScale = playerInstance.transform.localScale;
+                }
 
-    public static void ClearVarsForNewGame()
-    {
-        numOfControllers = 0;
-        startWinState = false;
-        isSelfScore = false;
-        WinningPlayer = null;
-        rightTeamWin = false;
-        leftTeamWin = false;
-        isFreeForAll = false;
-        isSinglePlayer = false;
-        winningTeamFFA = MovePlayer.Team.orange;
-        tiedPlayers = new bool[4];
-        suddenDeath = false;
+                //Assigns correct controller.
+                foreach (ConnectControllers cc in GlobalVars.playerControllers)
+                {
+                    // Controllers are matched by player number, which is the slot plus one.
+                    if (cc.playerNum == p + 1)
+                    {
+                        moveScript.controller = cc;
+                    }
+                }
 
-        Cats.Clear();
-        players.Clear();
-        playerControllers.Clear();
-    }
+                // If no controller matched, the one left in moveScript from an earlier spawn is
+                // used.
+                moveScript.controller.fishingIcon = playerInstance.GetComponentInChildren<ImageActive>().GetComponent<Image>();
+                moveScript.controller.SetInteractIcon();
+                playerInstance.GetComponentInChildren<PlayerHealth>().spawnPoint = playerSpawnPoints[p];
 
-    public static void ClearVarsForNewRound()
-    {
-        startWinState = false;
-        isSelfScore = false;
-        WinningPlayer = null;
-        rightTeamWin = false;
-        leftTeamWin = false;
-        winningTeamFFA = MovePlayer.Team.orange;
+                playerInstance.GetComponent<LeafWhenKO>().leafParticles = levelLeafParticles;
 
-        players.Clear();
+                //Special animations if sudden death.
+                if (GlobalVars.suddenDeath)
+                {
+                    // In sudden death every player starts already holding a swordfish.
+                    playerInstance.GetComponent<PlayerHasFishManager>().playerHasFish = true;
+                    playerInstance.GetComponent<PlayerHasFishManager>().fishType = PlayerHasFishManager.Fish.swordFish;
+                    sdPlayers++;
+                }
+
+                GlobalVars.players.Add(playerInstance);
+            }
+        }
+   }
+
+   private void IgnoreCollisions()
+   {
+        //Ignore collision between player box colliders.
+      foreach(GameObject p in GlobalVars.players)
+      {
+            // This includes each collider paired with itself, and each pair is ignored twice.
+            for (int i = 0; i < GlobalVars.players.Count; i++)
+            {
+               Physics2D.IgnoreCollision(p.GetComponent<BoxCollider2D>(), GlobalVars.players[i].GetComponent<BoxCollider2D>());
+            }
+        }
+   }
+
+   private void Update()
+   {
+		// Fires when one spawned player is left, whether that comes from knockouts or from only
+		// one player being spawned.
+		if (GlobalVars.players.Count == 1 && !pleaseDontMakeInfiniteStars)
+		{
+			pleaseDontMakeInfiniteStars = true;
+			GlobalVars.winningTeamFFA = GlobalVars.players[0].GetComponent<MovePlayer>().myTeam;
+			GlobalVars.WinningPlayer = GlobalVars.players[0];
+			GlobalVars.startWinState = true;
+            DeathPlane deathPlane = FindObjectOfType<DeathPlane>();
+            // The death plane is removed so the winner cannot be knocked out after winning.
+            if (deathPlane != null) Destroy(deathPlane.gameObject);
+		}
     }
 }
