@@ -9,7 +9,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J1 to J5: the intro, the main menu, options, pause and the UI helpers.</summary>
+/// <summary>The intro, the main menu, options, pause and the UI helpers.</summary>
 public class MenuTests : GameTest
 {
     static GameObject Find(string name) =>

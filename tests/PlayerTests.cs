@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 using Kind = PlayerHasFishManager.Fish;
 
-/// <summary>The player's moves, attacks and knock-outs (J11 to J16), in a stage the players joined.</summary>
+/// <summary>The player's moves, attacks and knock-outs, in a stage the players joined.</summary>
 public class PlayerTests : GameTest
 {
     const string Pad19 = "Wireless Controller", Pad33 = "Controller (Xbox One For Windows)";

@@ -8,8 +8,11 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>Issue 3's missing classes, each run from the scripts that call it.</summary>
-public class MissingClassesTests : GameTest
+/// <summary>
+/// The options save, sounds, scene transition, join screen, pond, fish pick-up, baskets, bomb,
+/// event targets, free-for-all shrine and win particles, each run from the scripts that call it.
+/// </summary>
+public class CalledScriptsTests : GameTest
 {
     static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
 
