@@ -197,11 +197,11 @@ public class ConnectControllers
     else
     {
       // Get our joystick names
-      int controllerID = UnityEngine.Input.GetJoystickNames()[playerNum - 1].Length;
+      int joystickNameLength = UnityEngine.Input.GetJoystickNames()[playerNum - 1].Length;
 
       // Check lengths for each controller
       // Ps4
-      if (controllerID == 19)
+      if (joystickNameLength == 19)
       {
         // The controller type is guessed from the length of the joystick's reported name: 19
         // characters is treated as PS4 and 33 as Xbox.
@@ -236,7 +236,7 @@ public class ConnectControllers
         rTriggerButtonName = "Ps4RTrigger" + playerNum;
       }
       // Xbox
-      else if (controllerID == 33)
+      else if (joystickNameLength == 33)
       {
         // Gamepads use a separate "alt" axis name for the second stick or axis layout, unlike
         // keyboards.

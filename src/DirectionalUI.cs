@@ -40,24 +40,23 @@ public class DirectionalUI : MonoBehaviour
             case 0:
                 // A new 0.2 s tween is started every frame while the arrow shows, so several can
                 // overlap on the same shape scale.
-                DOVirtual.Float(1, 1, 0.2f, StartSizeChange);
+                DOVirtual.Float(1, 1, 0.2f, SetArrowScale);
                 break;
             case 1:
-                DOVirtual.Float(1, 2, 0.2f, StartSizeChange);
+                DOVirtual.Float(1, 2, 0.2f, SetArrowScale);
                 break;
             case 2:
-                DOVirtual.Float(2, 4, 0.2f, StartSizeChange);
+                DOVirtual.Float(2, 4, 0.2f, SetArrowScale);
                 break;
         }
     }
 
-    private void StartSizeChange(float x)
+    private void SetArrowScale(float scale)
     {
         // ShapeModule is a struct wrapper; setting scale on the copy still writes through to the
         // particle system.
-        ParticleSystem.ShapeModule test;
-        test = arrowParticles.shape;
-        test.scale = new Vector3(x, x, 1);
+        ParticleSystem.ShapeModule shape = arrowParticles.shape;
+        shape.scale = new Vector3(scale, scale, 1);
     }
 
     void RotateArrow()
@@ -65,9 +64,10 @@ public class DirectionalUI : MonoBehaviour
         Dir = move.GetMoveDir();
         // Atan2(-x, y) measures the angle from straight up, so a move direction of (1, 0) gives
         // -90 degrees.
-        Quaternion qTo = Quaternion.Euler(new Vector3(0, 0, Mathf.Atan2(-Dir.x, Dir.y) * Mathf.Rad2Deg));
-        // With t = 1 the slerp returns qTo outright, so the arrow snaps to the move direction.
-        arrowParticles.transform.rotation = Quaternion.Slerp(transform.rotation, qTo, 1f);
+        Quaternion targetRotation = Quaternion.Euler(new Vector3(0, 0, Mathf.Atan2(-Dir.x, Dir.y) * Mathf.Rad2Deg));
+        // With t = 1 the slerp returns targetRotation outright, so the arrow snaps to the move
+        // direction.
+        arrowParticles.transform.rotation = Quaternion.Slerp(transform.rotation, targetRotation, 1f);
     }
 
     public void ShowArrow()

@@ -43,7 +43,7 @@ public class DrawLines : MonoBehaviour
   public static event Action<int> PlayerAttackLanded;
 
   // List of all enemy colliders that have been hit
-  private List<Collider2D> enemyCollsToHit = new List<Collider2D>();
+  private List<Collider2D> enemyCollsHit = new List<Collider2D>();
 
   // Start
   void Start()
@@ -58,7 +58,7 @@ public class DrawLines : MonoBehaviour
   public void ClearEnemyList()
   {
     // Call between attacks so that targets already struck can be hit again.
-    enemyCollsToHit.Clear();
+    enemyCollsHit.Clear();
   }
 
   // Cast for detection
@@ -77,9 +77,9 @@ public class DrawLines : MonoBehaviour
       {
         // A collider is damaged only once per attack, however many frames the cast keeps touching
         // it.
-        if (!enemyCollsToHit.Contains(hitObjects[i].collider))
+        if (!enemyCollsHit.Contains(hitObjects[i].collider))
         {
-          enemyCollsToHit.Add(hitObjects[i].collider);
+          enemyCollsHit.Add(hitObjects[i].collider);
           DamagePlayer(hitObjects[i].collider);
         }
       }
@@ -97,9 +97,9 @@ public class DrawLines : MonoBehaviour
     {
       if (collision.gameObject.CompareTag("Player") && collision.gameObject.GetComponent<MovePlayer>().myTeam != team)
       {
-        if (!enemyCollsToHit.Contains(collision))
+        if (!enemyCollsHit.Contains(collision))
         {
-          enemyCollsToHit.Add(collision);
+          enemyCollsHit.Add(collision);
           DamagePlayer(collision);
         }
       }
@@ -130,7 +130,7 @@ public class DrawLines : MonoBehaviour
       // Get their knock back script
       PlayerKnockBack knockScript = collision.gameObject.GetComponentInParent<PlayerKnockBack>();
 
-      // Check which way we face
+      // Check which side the target is on
       bool isOnLeft = false;
       // isOnLeft is true when the target is left of the hitbox, and is passed on as the knockback
       // side.
@@ -142,9 +142,6 @@ public class DrawLines : MonoBehaviour
       {
         isOnLeft = false;
       }
-
-      // Get player wrestle script
-      MovePlayer playerMove = GetComponentInParent<MovePlayer>();
 
       // Do hit stun
       knockScript.DoHitStun(hitstunTimer, hitstunDistance, isOnLeft, damageValue, playerMove, hitStop);

@@ -15,11 +15,11 @@ public class FallThroughPlatforms : MonoBehaviour
   
 
   // Player Movement Script
-  private string jumpDownButtonName;
+  private string jumpDownAxisName;
   private string altJumpDownButtonName;
   private MovePlayer moveScript;
 
-  // Platforms M shedding
+  // Ground colliders under the player, set by MovePlayer.IsOnGround
   public Collider2D[] groundObjects;
 
   // Store our audio manager
@@ -42,7 +42,7 @@ public class FallThroughPlatforms : MonoBehaviour
     if (moveScript.controllable)
     {
       // Axis names are set only for controllable players; others never call FallThrough.
-      jumpDownButtonName = moveScript.controller.verticalAxisName;
+      jumpDownAxisName = moveScript.controller.verticalAxisName;
       altJumpDownButtonName = moveScript.controller.altVerticalAxisName;
     }
   }
@@ -62,7 +62,7 @@ public class FallThroughPlatforms : MonoBehaviour
   // Find all of the platforms
   private void FindAllPlatforms()
   {
-    // Find all game objects and makes sure that only game Objects
+    // Find all game objects
     allGos = FindObjectsOfType(typeof(GameObject)) as GameObject[];
     // Set our platform list
     platforms = new List<Collider2D>();
@@ -89,7 +89,7 @@ public class FallThroughPlatforms : MonoBehaviour
       StartCoroutine(TempTurnOffPlatforms(groundObjects));
     }
     // Key 
-    else if (!moveScript.useAltJumpDown && Input.GetAxis(jumpDownButtonName) > 0)
+    else if (!moveScript.useAltJumpDown && Input.GetAxis(jumpDownAxisName) > 0)
     {
       // Start fall through coroutine 
       StartCoroutine(TempTurnOffPlatforms(groundObjects));
@@ -129,10 +129,10 @@ public class FallThroughPlatforms : MonoBehaviour
   }
 
   // Turn specific platforms back on
-  void TurnOnPlatforms(Collider2D[] toDrop)
+  void TurnOnPlatforms(Collider2D[] platformsToRestore)
   {
     // Set platforms on
-    foreach (Collider2D platform in toDrop)
+    foreach (Collider2D platform in platformsToRestore)
     {
       // Turns collision back on for every given collider, Floor ones included, which were never
       // turned off.

@@ -13,7 +13,7 @@ public class HitBoxKnockBack : MonoBehaviour
   // Animator and rigidbody
   private Animator playerAnim;
   private Rigidbody2D playerRB;
-  // Player transform
+  // Our player's MovePlayer
   private MovePlayer playerMove;
   private PlayerKnockBack playerKnock;
   // TimeManager
@@ -147,8 +147,6 @@ public class HitBoxKnockBack : MonoBehaviour
     // knockaback player
     if (collision.gameObject.CompareTag("PufferFish"))
     {
-      // Get player
-      MovePlayer playerMove = GetComponentInParent<MovePlayer>();
       // Check if we are on the left
       if (collision.transform.position.x < transform.position.x)
       {
@@ -161,7 +159,7 @@ public class HitBoxKnockBack : MonoBehaviour
       }
 
       // Get Pufferfish script, apply knockback
-      collision.gameObject.GetComponentInChildren<PufferFish>().DoKnockBack(knockbackTimer, knockbackDistance, (bool)isOnLeft,
+      collision.gameObject.GetComponentInChildren<PufferFish>().DoKnockBack(knockbackTimer, knockbackDistance, isOnLeft,
         damageValue, playerMove, hitStop);
 
       // Do hit stop
@@ -197,7 +195,7 @@ public class HitBoxKnockBack : MonoBehaviour
       // Get their knock back script
       playerKnock = collision.gameObject.GetComponentInParent<PlayerKnockBack>();
 
-      // Check which way we face
+      // Check which side the target is on
       if (collision.transform.position.x < transform.position.x)
       {
         // True when the target is left of the hitbox; passed to knockback to pick the push side.
@@ -207,9 +205,6 @@ public class HitBoxKnockBack : MonoBehaviour
       {
         isOnLeft = false;
       }
-
-      // Get player wrestle script
-      MovePlayer playerMove = GetComponentInParent<MovePlayer>();
 
       // The damage type chosen in the Inspector picks the reaction; launcher and freeze apply no
       // knockback.

@@ -5,11 +5,11 @@ using UnityEngine;
 /// </summary>
 public class KeepPlayerOnScreen : MonoBehaviour {
 
-  // Variables used in screen onfliction
+  // Screen clamping
   // Vector to store our onScreen position
   private Vector3 onScreenPos;
 
-  // Dancing player bounds
+  // Camera bounds
   private Vector3 bottomLeftWorldCoordinates;
   private Vector3 topRightWorldCoordinates;
   private Vector3 movementRangeMin;

@@ -55,11 +55,11 @@ public class MovePlayer : MonoBehaviour
             // Every read runs a fresh overlap query and overwrites fall.groundObjects, so the
             // getter has a side effect. It is read several times per frame, and each read sees the
             // current colliders.
-            Collider2D[] _cols = Physics2D.OverlapCircleAll(groundDetectPoint.position, groundDetectRadius, ground);
+            Collider2D[] groundColliders = Physics2D.OverlapCircleAll(groundDetectPoint.position, groundDetectRadius, ground);
 
-            fall.groundObjects = _cols;
+            fall.groundObjects = groundColliders;
 
-            if (_cols.Length > 0)
+            if (groundColliders.Length > 0)
             {
                 return true;
             }
@@ -103,8 +103,8 @@ public class MovePlayer : MonoBehaviour
     [SerializeField]
     int maxDashCounter = 1;
     public bool hasDashed;
-    bool canDashLeft;
-    bool canDashRight;
+    bool dashLeftPressed;
+    bool dashRightPressed;
 
     [SerializeField]
     Color orangeTeam = new Color32(255, 145, 102, 255);
@@ -129,14 +129,14 @@ public class MovePlayer : MonoBehaviour
 
     Animator catAnim;
     Vector2 jumpForce;
-    Vector2 lastRot = Vector2.right;
+    Vector2 lastMoveDir = Vector2.right;
     Vector2 lastPos;
 
     Rigidbody2D catRB;
     RaycastHit2D rayHit;
 
     PlayerStateManager stateManager;
-    PlayerHasFishManager dropFish;
+    PlayerHasFishManager hasFishScript;
     PlayerHealth playerHealth;
     Button[] buttons;
     FallThroughPlatforms fall;
@@ -148,7 +148,7 @@ public class MovePlayer : MonoBehaviour
     Image playerFishIcon, playerNumberIcon;
     GameObject healthSlider;
 
-    public PlayerKnockBack Damage
+    public PlayerKnockBack KnockBack
     {
         get { return knockBackScript; }
         set { knockBackScript = value; }
@@ -160,7 +160,7 @@ public class MovePlayer : MonoBehaviour
     public int curCharIndex;
     [HideInInspector] public bool controllable = true;
 
-    bool used = false;
+    bool selectionStepped = false;
     public bool IsAttacking()
     {
         return _currentPlayerState == PlayerState.attacking;
@@ -171,57 +171,57 @@ public class MovePlayer : MonoBehaviour
     }
     public Vector2 GetMoveDir()
     {
-        Vector2 dir;
+        Vector2 moveInput;
         if (controller.myController == ConnectControllers.ControllerList.keyboard1 ||
             controller.myController == ConnectControllers.ControllerList.keyboard2)
         {
-            dir = new Vector2(horizontalAxisValue, -Input.GetAxis(controller.verticalAxisName));
+            moveInput = new Vector2(horizontalAxisValue, -Input.GetAxis(controller.verticalAxisName));
         }
         else
         {
-            dir = new Vector2(horizontalAxisValue, verticalAxisValue);
+            moveInput = new Vector2(horizontalAxisValue, verticalAxisValue);
         }
 
         // With no input the last direction is returned, so aiming persists. The result is an
         // eight-way sign vector, and diagonals such as (1,1) are not normalised.
-        if (dir == Vector2.zero)
+        if (moveInput == Vector2.zero)
         {
-            return lastRot;
+            return lastMoveDir;
         }
         else
         {
-            if (dir.y == 0)
+            if (moveInput.y == 0)
             {
-                if (dir.x < 0)
-                    lastRot = new Vector2(-1, 0);
+                if (moveInput.x < 0)
+                    lastMoveDir = new Vector2(-1, 0);
                 else
-                    lastRot = new Vector2(1, 0);
+                    lastMoveDir = new Vector2(1, 0);
 
             }
-            else if (dir.x == 0)
+            else if (moveInput.x == 0)
             {
-                if (dir.y < 0)
-                    lastRot = new Vector2(0, -1);
+                if (moveInput.y < 0)
+                    lastMoveDir = new Vector2(0, -1);
                 else
-                    lastRot = new Vector2(0, 1);
+                    lastMoveDir = new Vector2(0, 1);
             }
-            else if (dir.y < 0)
+            else if (moveInput.y < 0)
             {
-                if (dir.x < 0 )
-                    lastRot = new Vector2(-1, -1);
-                if (dir.x > 0)
-                    lastRot = new Vector2(1, -1);
+                if (moveInput.x < 0 )
+                    lastMoveDir = new Vector2(-1, -1);
+                if (moveInput.x > 0)
+                    lastMoveDir = new Vector2(1, -1);
             }
             else
             {
-                if (dir.x < 0)
-                    lastRot = new Vector2(-1, 1);
-                if (dir.x > 0)
-                    lastRot = new Vector2(1, 1);
+                if (moveInput.x < 0)
+                    lastMoveDir = new Vector2(-1, 1);
+                if (moveInput.x > 0)
+                    lastMoveDir = new Vector2(1, 1);
             }
 
         }
-        return lastRot;
+        return lastMoveDir;
     }
 
     public void LaunchPlayer(float force, float time)
@@ -255,7 +255,7 @@ public class MovePlayer : MonoBehaviour
 
         catRB = GetComponent<Rigidbody2D>();
         stateManager = GetComponent<PlayerStateManager>();
-        dropFish = GetComponent<PlayerHasFishManager>();
+        hasFishScript = GetComponent<PlayerHasFishManager>();
         playerHealth = GetComponentInChildren<PlayerHealth>();
         knockBackScript = GetComponent<PlayerKnockBack>();
         slap = GetComponent<PlayerSlap>();
@@ -294,8 +294,8 @@ public class MovePlayer : MonoBehaviour
                 break;
         }
 
-        var col = dashParticles.main;
-        col.startColor = dashColor;
+        var main = dashParticles.main;
+        main.startColor = dashColor;
     }
 
     void Update()
@@ -308,15 +308,15 @@ public class MovePlayer : MonoBehaviour
                 // the player is grounded.
                 if (!hasDashed)
                 {
-                    if (canDashLeft)
+                    if (dashLeftPressed)
                     {
                         Dash(-1, pounceheight);
-                        canDashLeft = false;
+                        dashLeftPressed = false;
                     }
-                    else if (canDashRight)
+                    else if (dashRightPressed)
                     {
                         Dash(1, pounceheight);
-                        canDashRight = false;
+                        dashRightPressed = false;
                     }
                 }
                 break;
@@ -362,10 +362,10 @@ public class MovePlayer : MonoBehaviour
             CheckWhichHorizontalInput();
             
             UpdateJumpInput();
-            UpdateCoyoteTime();
+            UpdateJumpInputMemory();
             CheckDashInput();
         }
-        CheckParticles();
+        CheckLanding();
     }
 
     private void CharacterSelect()
@@ -380,10 +380,10 @@ public class MovePlayer : MonoBehaviour
             curCharIndex = 0;
             catAnim.runtimeAnimatorController = GlobalVars.Cats[curCharIndex];
         }
-        // The used latch lets one push of the stick step the selection once. It is cleared only
-        // when the axis returns to exactly 0, and the exact ±1 compare relies on the raw axis
-        // values.
-        if (!used && horizontalAxisValue == 1)
+        // The selectionStepped latch lets one push of the stick step the selection once. It is
+        // cleared only when the axis returns to exactly 0, and the exact ±1 compare relies on the
+        // raw axis values.
+        if (!selectionStepped && horizontalAxisValue == 1)
         {
             if (curCharIndex >= GlobalVars.Cats.Count - 1)
             {
@@ -396,9 +396,9 @@ public class MovePlayer : MonoBehaviour
             catAnim.runtimeAnimatorController = GlobalVars.Cats[curCharIndex];
 
             audioManager.PlaySound("ButtonClick");
-            used = true;
+            selectionStepped = true;
         }
-        if (!used && horizontalAxisValue == -1)
+        if (!selectionStepped && horizontalAxisValue == -1)
         {
 
 
@@ -418,11 +418,11 @@ public class MovePlayer : MonoBehaviour
             catAnim.runtimeAnimatorController = GlobalVars.Cats[curCharIndex];
 
             audioManager.PlaySound("ButtonClick");
-            used = true;
+            selectionStepped = true;
         }
         else if(horizontalAxisValue == 0)
         {
-            used = false;
+            selectionStepped = false;
         }
         
         if (Input.GetButtonDown(controller.jumpButtonName))
@@ -514,7 +514,7 @@ public class MovePlayer : MonoBehaviour
             coyoteTimer = maxCoyoteTime;
         }
     }
-    void UpdateCoyoteTime()
+    void UpdateJumpInputMemory()
     {
         // The press buffer counts down with the frame delta in Update. A press made up to
         // maxJumpInputMemory (0.2 s) before landing still jumps.
@@ -524,9 +524,9 @@ public class MovePlayer : MonoBehaviour
     {
         // Dash direction comes from facing, not from the stick, so one bumper press dashes left or
         // right.
-        canDashRight = Input.GetButtonDown(controller.rBumperButtonName) && isFacingRight;
+        dashRightPressed = Input.GetButtonDown(controller.rBumperButtonName) && isFacingRight;
 
-        canDashLeft = Input.GetButtonDown(controller.rBumperButtonName) && !isFacingRight;
+        dashLeftPressed = Input.GetButtonDown(controller.rBumperButtonName) && !isFacingRight;
     }
     #endregion
 
@@ -579,43 +579,43 @@ public class MovePlayer : MonoBehaviour
 
     void Move()
     {
-        float addedVelocity = catRB.velocity.x;
+        float xVelocity = catRB.velocity.x;
         // Raw input is added before damping, so speed settles where the added input equals what
         // damping removes each step.
-        addedVelocity += horizontalAxisValue;
+        xVelocity += horizontalAxisValue;
         if (Mathf.Abs(horizontalAxisValue) < 0.01f)
         {
             // Damping scales with time and speed: keep = (1 - d)^(dt * speed). With brakeDamping
             // 0.65, dt 0.02 and speed 13, that is 0.35^0.26, about 0.76 of the speed kept per
             // step.
-            addedVelocity *= Mathf.Pow(1 - brakeDamping, Time.deltaTime * speed);
+            xVelocity *= Mathf.Pow(1 - brakeDamping, Time.deltaTime * speed);
         }
-        else if (Mathf.Sign(horizontalAxisValue) != Mathf.Sign(addedVelocity))
+        else if (Mathf.Sign(horizontalAxisValue) != Mathf.Sign(xVelocity))
         {
-            addedVelocity *= Mathf.Pow(1 - turnDamping, Time.deltaTime * speed);
+            xVelocity *= Mathf.Pow(1 - turnDamping, Time.deltaTime * speed);
         }
         else
         {
-            addedVelocity *= Mathf.Pow(1 - horiDamping, Time.deltaTime * speed);
+            xVelocity *= Mathf.Pow(1 - horiDamping, Time.deltaTime * speed);
         }
-        catRB.velocity = new Vector2(addedVelocity, catRB.velocity.y);
+        catRB.velocity = new Vector2(xVelocity, catRB.velocity.y);
     }
 
     void UpdateMovingState()
     {
         if (horizontalAxisValue != 0 && IsOnGround)
         {
-            if (dropFish.playerHasFish)
+            if (hasFishScript.playerHasFish)
                 stateManager.AnimationState = PlayerStateManager.State.holdingFishRunning;
-            else if (!dropFish.playerHasFish)
+            else if (!hasFishScript.playerHasFish)
                 stateManager.AnimationState = PlayerStateManager.State.running;
 
         }
         else if (horizontalAxisValue == 0 && IsOnGround && canMove)
         {
-            if (dropFish.playerHasFish)
+            if (hasFishScript.playerHasFish)
                 stateManager.AnimationState = PlayerStateManager.State.holdingFishIdle;
-            else if (!dropFish.playerHasFish)
+            else if (!hasFishScript.playerHasFish)
                 stateManager.AnimationState = PlayerStateManager.State.idle;
         }
     }
@@ -628,8 +628,7 @@ public class MovePlayer : MonoBehaviour
         hasDashed = true;
         StartCoroutine(DisableMovement(airDashTime));
         catRB.velocity = Vector2.zero;
-        Vector2 _dir = new Vector2(x, y);
-        catRB.velocity += _dir.normalized * dashSpeed;
+        catRB.velocity += new Vector2(x, y).normalized * dashSpeed;
         StartCoroutine(DashWait());
     }
 
@@ -651,9 +650,9 @@ public class MovePlayer : MonoBehaviour
         StartCoroutine(LaunchWait(isFullLaunch, recoveryTime));
     }
 
-    void RigidbodyDrag(float x)
+    void SetRigidbodyDrag(float drag)
     {
-        catRB.drag = x;
+        catRB.drag = drag;
     }
     void Jump()
     {
@@ -675,16 +674,16 @@ public class MovePlayer : MonoBehaviour
         {
             if (catRB.velocity.y <= 0)
             {
-                if (dropFish.playerHasFish)
+                if (hasFishScript.playerHasFish)
                     stateManager.AnimationState = PlayerStateManager.State.holdingFishFalling;
-                else if (!dropFish.playerHasFish)
+                else if (!hasFishScript.playerHasFish)
                     stateManager.AnimationState = PlayerStateManager.State.falling;
             }
             else
             {
-                if (dropFish.playerHasFish)
+                if (hasFishScript.playerHasFish)
                     stateManager.AnimationState = PlayerStateManager.State.holdingFishJumping;
-                else if (!dropFish.playerHasFish)
+                else if (!hasFishScript.playerHasFish)
                     stateManager.AnimationState = PlayerStateManager.State.jumping;
             }
         }
@@ -741,7 +740,7 @@ public class MovePlayer : MonoBehaviour
             but.gameObject.transform.localScale = transform.localScale;
         }
     }
-    void CheckParticles()
+    void CheckLanding()
     {
         // Landing effects play only on the transition from airborne to grounded, not every
         // grounded frame.
@@ -797,7 +796,7 @@ public class MovePlayer : MonoBehaviour
     {
         // Drag eases from 14 to 0 over 0.8 s, which outlasts the eel's 0.3 s recovery. The
         // launched player keeps slowing after control returns.
-        DOVirtual.Float(14, 0, 0.8f, RigidbodyDrag);
+        DOVirtual.Float(14, 0, 0.8f, SetRigidbodyDrag);
 
         StartCoroutine(GroundDash());
         audioManager.PlaySound("Thunderclap");

@@ -196,9 +196,9 @@ public class PlayerHealth : MonoBehaviour
         {
             for (int i = 0; i < sliderImages.Length; i++)
             {
-                Color C = sliderImages[i].color;
-                C.a = fadeAmount;
-                sliderImages[i].color = C;
+                Color color = sliderImages[i].color;
+                color.a = fadeAmount;
+                sliderImages[i].color = color;
                 // Waiting after each image fades the images in turn, one frame apart, so each
                 // alpha step takes as many frames as there are images.
                 yield return new WaitForEndOfFrame();
@@ -497,8 +497,8 @@ public class PlayerHealth : MonoBehaviour
     {
         Debug.Log("Current Health: " + currentHealth);
         Debug.Log("Max Health: " + maxHealth);
-        Debug.Log(Mathf.RoundToInt(100 * ((float)currentHealth / (float)maxHealth)) + "% Health");
+        Debug.Log(Mathf.RoundToInt(100 * ((float)currentHealth / maxHealth)) + "% Health");
         // Rounds to the nearest percent; 33 of 100 gives 33, and 0 health gives 0.
-        return Mathf.RoundToInt(100 * ((float)currentHealth / (float)maxHealth));
+        return Mathf.RoundToInt(100 * ((float)currentHealth / maxHealth));
     }
 }

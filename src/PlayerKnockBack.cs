@@ -113,7 +113,7 @@ public class PlayerKnockBack : MonoBehaviour
     {
         if (playerWhoHit != null)
         {
-            healthManager.DecreaseHealth(damageAmount + playerWhoHit.Damage.StarfishBuffDamage);
+            healthManager.DecreaseHealth(damageAmount + playerWhoHit.KnockBack.StarfishBuffDamage);
         }
         else
         {
@@ -143,9 +143,9 @@ public class PlayerKnockBack : MonoBehaviour
     /// Unlike DoKnockBack, the hitter must not be null here, and no invulnerability blink is
     /// started.
     /// </summary>
-    public void DoHitStun(float stunTimer, float hitStunDistance, bool isOnLeftSide, int amount, MovePlayer playerWhoHit, float hitStop)
+    public void DoHitStun(float stunTimer, float hitStunDistance, bool isOnLeftSide, int damageAmount, MovePlayer playerWhoHit, float hitStop)
     {
-        healthManager.DecreaseHealth(amount + playerWhoHit.Damage.StarfishBuffDamage);
+        healthManager.DecreaseHealth(damageAmount + playerWhoHit.KnockBack.StarfishBuffDamage);
         audioManager.PlaySound("FishSmack");
 
         if (!healthManager.PlayerIsAlive())
@@ -173,7 +173,6 @@ public class PlayerKnockBack : MonoBehaviour
 
     void AddPointForKnockOut(MovePlayer playerWhoDidKnockout)
     {
-        MovePlayer thisPlayer = GetComponent<MovePlayer>();
         playerWhoDidKnockout.Score.IncreaseScore(1, playerWhoDidKnockout, false);
     }
 

@@ -83,7 +83,6 @@ public class PlayerSlap : MonoBehaviour
     private string parryButton;
     private int comboIndex;
     private bool coroutineStarted;
-    private float throwMultiplier;
 
     [HideInInspector] public bool charging;
     [HideInInspector] public int launchesLeft;
@@ -95,7 +94,7 @@ public class PlayerSlap : MonoBehaviour
         set => chargeTimer = value;
     }
 
-    private float force;
+    private float launchForce;
 
     [HideInInspector] public bool IsCurrentlyLaunching;
     
@@ -334,11 +333,9 @@ public class PlayerSlap : MonoBehaviour
             // Keeps the thrower's own stars from hitting them.
             Physics2D.IgnoreCollision(instance.GetComponent<Collider2D>(), GetComponent<MovePlayer>().GetComponent<Collider2D>());
 
-            throwMultiplier = hasFishScript.GetThrowMultiplier();
-
             Shuriken shuriken = instance.GetComponent<Shuriken>();
 
-            shuriken.multiplier = throwMultiplier;
+            shuriken.multiplier = hasFishScript.GetThrowMultiplier();
 
             shuriken.isFacingRight = hasFishScript.isFacingRight;
             shuriken.PlayerThatThrewFish = move;
@@ -426,7 +423,7 @@ public class PlayerSlap : MonoBehaviour
         }
 
         // Launch force is always the third entry, whatever the charge time.
-        force = eelLaunchForces[2];
+        launchForce = eelLaunchForces[2];
         launched = true;
         IsCurrentlyLaunching = true;
         LaunchPlayer();
@@ -439,7 +436,7 @@ public class PlayerSlap : MonoBehaviour
         // Clears the record of enemies hit so each launch can damage them again.
         GetComponentInChildren<DrawLines>().ClearEnemyList();
 
-        move.LaunchPlayer(launchDirection, force, 0.3f, isFullLaunch);
+        move.LaunchPlayer(launchDirection, launchForce, 0.3f, isFullLaunch);
     }
 
     public void BreakLaunch()

@@ -7,7 +7,7 @@ public class PlayerStateManager : MonoBehaviour
 {
     private Animator animator;
     private Rigidbody2D rigidbody;
-    private PlayerHasFishManager dropFish;
+    private PlayerHasFishManager hasFishScript;
     private PlayerSlap slapScript;
     
     private MovePlayer moveScript;
@@ -25,7 +25,7 @@ public class PlayerStateManager : MonoBehaviour
         slapScript = GetComponent<PlayerSlap>();
         animator = GetComponent<Animator>();
         rigidbody = GetComponent<Rigidbody2D>();
-        dropFish = GetComponent<PlayerHasFishManager>();
+        hasFishScript = GetComponent<PlayerHasFishManager>();
     }
 
     // Update is called once per frame
@@ -56,9 +56,9 @@ public class PlayerStateManager : MonoBehaviour
 
         // Exactly one fish flag is true at a time so the animator never sees two held-fish states;
         // a fish type not listed here leaves the previous flags as they were.
-        if (dropFish.playerHasFish)
+        if (hasFishScript.playerHasFish)
         {
-            switch (dropFish.fishType)
+            switch (hasFishScript.fishType)
             {
                 case PlayerHasFishManager.Fish.normal:
                         animator.SetBool("HasNormalFish",true);
@@ -127,7 +127,7 @@ public class PlayerStateManager : MonoBehaviour
         
         // Relies on the numeric enum value, so reordering the fish enum changes which throw
         // animation plays.
-        animator.SetFloat("ThrowEnum", (float)dropFish.fishType);
+        animator.SetFloat("ThrowEnum", (float)hasFishScript.fishType);
     }
 
     public enum State
