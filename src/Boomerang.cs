@@ -13,7 +13,7 @@ public class Boomerang : MonoBehaviour, iFish
     public float multiplier;
     AudioManager audioManager;
     bool hitPlayer;
-    Vector3 point;
+    Vector3 arcCenter;
     bool returning;
     [HideInInspector]
     public bool HasBeenScored { get; set; }
@@ -30,7 +30,7 @@ public class Boomerang : MonoBehaviour, iFish
     [SerializeField] float bombHitSpeed = 4f;
     [SerializeField] float speed = 15f;
     /// <summary>
-    /// The star blade is the only shown fish type that can break targets.
+    /// The star blade can break targets.
     /// </summary>
     public PlayerHasFishManager.Fish fishType => PlayerHasFishManager.Fish.starFish;
 
@@ -42,7 +42,7 @@ public class Boomerang : MonoBehaviour, iFish
         audioManager.PlaySound("FumaShuriken");
         returning = false;
         // The arc starts at -90 degrees and ends at 180, so the blade sweeps three quarters of an
-        // ellipse around point.
+        // ellipse around arcCenter.
         angle = -90;
         if (isFacingRight)
         {
@@ -59,7 +59,7 @@ public class Boomerang : MonoBehaviour, iFish
         Debug.Log("Max Distance: " + maxDistanceBeforeReturning);
         // The arc centre sits one radius ahead of the thrower, so at -90 degrees the blade starts
         // on the thrower.
-        point = new Vector3(transform.position.x + offsetFloat, transform.position.y, transform.position.z);
+        arcCenter = new Vector3(transform.position.x + offsetFloat, transform.position.y, transform.position.z);
     }
 
     // Update is called once per frame
@@ -102,7 +102,7 @@ public class Boomerang : MonoBehaviour, iFish
             Vector2 offset = new Vector2(Mathf.Sin(angle * Mathf.Deg2Rad), Mathf.Cos(angle * Mathf.Deg2Rad)) * offsetFloat;
             // Squashing y makes the circle a flat ellipse.
             offset.y *= .3f;
-            transform.position = (Vector2)point + offset;
+            transform.position = (Vector2)arcCenter + offset;
         }
     }
     private void OnTriggerEnter2D(Collider2D coll)
@@ -112,17 +112,15 @@ public class Boomerang : MonoBehaviour, iFish
             audioManager.PlaySound("ShurikenHitPlayer");
             IceBlockManager iceScript = coll.gameObject.GetComponentInChildren<IceBlockManager>();
             PlayerHealth health = coll.gameObject.GetComponentInChildren<PlayerHealth>();
-            PlayerKnockBack playerKnockBack = coll.gameObject.GetComponentInParent<PlayerKnockBack>();
-            MovePlayer player = coll.gameObject.GetComponentInParent<MovePlayer>();
 
-            bool playerBool;
+            bool isOnLeftSide;
             if(coll.transform.position.x < transform.position.x)
             {
-                playerBool = true;
+                isOnLeftSide = true;
             } 
             else
             {
-                playerBool = false;
+                isOnLeftSide = false;
             }
             // A null thrower hits everyone; otherwise teammates are passed through without playing
             // the hit effect.
@@ -137,7 +135,7 @@ public class Boomerang : MonoBehaviour, iFish
                     }
                     else
                     {
-                        coll.GetComponent<PlayerKnockBack>().DoHitStun(hitStunTimer, hitStunDistance, playerBool, shurikenDamage, PlayerThatThrewFish, hitStop);
+                        coll.GetComponent<PlayerKnockBack>().DoHitStun(hitStunTimer, hitStunDistance, isOnLeftSide, shurikenDamage, PlayerThatThrewFish, hitStop);
                     }
                 }
                 Hit();
@@ -146,8 +144,8 @@ public class Boomerang : MonoBehaviour, iFish
         if (coll.gameObject.CompareTag("Boulder"))
         {
             // The boulder is pushed away from the blade along x.
-            float offset = Mathf.Sign(coll.gameObject.transform.position.x - transform.position.x);
-            coll.gameObject.GetComponentInChildren<BombEndGame>().BombMoveInDirection(bombHitSpeed, offset, PlayerThatThrewFish);
+            float direction = Mathf.Sign(coll.gameObject.transform.position.x - transform.position.x);
+            coll.gameObject.GetComponentInChildren<BombEndGame>().BombMoveInDirection(bombHitSpeed, direction, PlayerThatThrewFish);
             Hit();
         }
         if (coll.gameObject.CompareTag("Destructible"))
@@ -160,6 +158,6 @@ public class Boomerang : MonoBehaviour, iFish
     void Hit()
     {
         audioManager.PlaySound("ShurikenHitGround");
-        GameObject particles = Instantiate(slashEffect, transform.position, Quaternion.identity);
+        Instantiate(slashEffect, transform.position, Quaternion.identity);
     }
 }

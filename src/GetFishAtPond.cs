@@ -220,8 +220,7 @@ public class GetFishAtPond : MonoBehaviour
         audioManager.PlaySound("Swallow");
 
         //add health to player depending on which fish was consumed
-        int healthAdded;
-        healthAdded = fishValues[(int)hasFishScript.fishType];
+        int healthAdded = fishValues[(int)hasFishScript.fishType];
 
         //after eating fish call heal function
         healthManager.AddHealth(healthAdded);

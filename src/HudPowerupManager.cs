@@ -30,9 +30,9 @@ public class HudPowerupManager : MonoBehaviour
 
     bool IsThereAlreadyASprite(Sprite sprite)
     {
-        foreach (Sprite i in powerupsAdded)
+        foreach (Sprite addedSprite in powerupsAdded)
         {
-            if (i == sprite)
+            if (addedSprite == sprite)
             {
                 return true;
             }
@@ -54,10 +54,8 @@ public class HudPowerupManager : MonoBehaviour
             {
                 if (image.sprite == powerupSprite)
                 {
-                    {
-                        powerupsAdded.Remove(powerupSprite);
-                        Destroy(transforms[i].gameObject);
-                    }
+                    powerupsAdded.Remove(powerupSprite);
+                    Destroy(transforms[i].gameObject);
                 }
             }
         }

@@ -46,7 +46,7 @@ public class IceBlockManager : MonoBehaviour
             iceBlockInstance.GetComponent<IceBlock>().SetStartingAngle(i, numOfIceBlocks);
             // Blocks orbit the grandparent, so this component must sit two levels under the player
             // root.
-            iceBlockInstance.GetComponent<IceBlock>().Point = transform.parent.transform.parent.transform;
+            iceBlockInstance.GetComponent<IceBlock>().Point = transform.parent.parent;
             IceBlocksCreated.Add(iceBlockInstance);
         }
     }

@@ -137,16 +137,16 @@ public class PlayerHasFishManager : MonoBehaviour
     /// </summary>
     public List<BoxCollider2D> getCollidersOfAllPlayers()
     {
-        List<BoxCollider2D> players_colliders = new List<BoxCollider2D>();
+        List<BoxCollider2D> playerColliders = new List<BoxCollider2D>();
         for(int i = 0; i < players.Length; i++)
         {
             if(players[i].GetComponent<BoxCollider2D>() != null)
             {
-                players_colliders.Add(players[i].GetComponent<BoxCollider2D>());
+                playerColliders.Add(players[i].GetComponent<BoxCollider2D>());
             }
         }
 
-        return players_colliders;
+        return playerColliders;
     }
 
     /// <summary>
@@ -237,11 +237,11 @@ public class PlayerHasFishManager : MonoBehaviour
         // playerHasFish is not cleared here, so the starfish stays held and can be thrown again
         // once the boomerang calls ResetBoomerang.
         BoomerangThrown = true;
-        GameObject BoomerangInstance = Instantiate(boomerangPrefab, transform.position, transform.rotation);
+        GameObject boomerangInstance = Instantiate(boomerangPrefab, transform.position, transform.rotation);
         // Only the thrower's collider is ignored, unlike other fish, so the boomerang can still
         // hit other players.
-        Physics2D.IgnoreCollision(BoomerangInstance.GetComponent<Collider2D>(), move.GetComponent<Collider2D>());
-        Boomerang thisBoomerang = BoomerangInstance.GetComponent<Boomerang>();
+        Physics2D.IgnoreCollision(boomerangInstance.GetComponent<Collider2D>(), move.GetComponent<Collider2D>());
+        Boomerang thisBoomerang = boomerangInstance.GetComponent<Boomerang>();
         thisBoomerang.PlayerThatThrewFish = move;
         thisBoomerang.fishManager = this;
         thisBoomerang.multiplier = fishThrowMultiplier;

@@ -125,17 +125,17 @@ public class PowerupActions : MonoBehaviour
     }
     #endregion
 
-    public void PowerUpEffect(int _index, GameObject _parentObj)
+    public void PowerUpEffect(int index, GameObject player)
     {
         audioManager.PlaySound("PowerUp"); 
-        GlobalPrefab(_index, _parentObj);
+        GlobalPrefab(index, player);
     }
 
-    void GlobalPrefab(int _index, GameObject _parentObj)
+    void GlobalPrefab(int index, GameObject player)
     {
         // Parenting the effect to the player makes it follow that player, and copying the scale
         // keeps a flipped sprite facing the same way.
-        var go = Instantiate(globalPrefabs[_index], _parentObj.transform.position, _parentObj.transform.rotation, _parentObj.transform);
-        go.transform.localScale = _parentObj.transform.localScale;
+        var go = Instantiate(globalPrefabs[index], player.transform.position, player.transform.rotation, player.transform);
+        go.transform.localScale = player.transform.localScale;
     }
 }

@@ -13,10 +13,10 @@ public class PowerupManager
     public Dictionary<Powerup, float> ActivePowerups = new Dictionary<Powerup, float>();
     public List<Powerup> keys = new List<Powerup>();
 
-    public PowerupManager(MovePlayer.Team team, GameObject player, HudPowerupManager powerup)
+    public PowerupManager(MovePlayer.Team team, GameObject player, HudPowerupManager hudPowerup)
     {
         Team = team;
         Player = player;
-        HudPowerup = powerup;
+        HudPowerup = hudPowerup;
     }
 }

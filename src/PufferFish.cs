@@ -172,13 +172,13 @@ public class PufferFish : MonoBehaviour, iFish
 
             PlayerKnockBack playerKnockBack = coll.gameObject.GetComponentInParent<PlayerKnockBack>();
 
-            MovePlayer hitPlayerTeam = coll.gameObject.GetComponentInParent<MovePlayer>();
+            MovePlayer hitPlayer = coll.gameObject.GetComponentInParent<MovePlayer>();
 
             //this checks to see if ANOTHER team was hit, so no friendly fire
             //and if the player hit doesnt have armor, if they do, its counts as
             //a team hit so no stun.
 
-            if (!hasBlownUp && hitPlayerTeam.myTeam != teamOfFish && playerHealth.PlayerIsInvincible == false && icedPlayer.IceBlocksCreated.Count <= 0)
+            if (!hasBlownUp && hitPlayer.myTeam != teamOfFish && playerHealth.PlayerIsInvincible == false && icedPlayer.IceBlocksCreated.Count <= 0)
             {
                 playerKnockBack.DoHitStun(hitStunTimer, hitStunDistance, isOnLeftSide, 0, PlayerThatThrewFish, hitStop);
                 StartCoroutine(BlowUp());
@@ -238,7 +238,7 @@ public class PufferFish : MonoBehaviour, iFish
 
             PlayerKnockBack playerKnockBack = player.gameObject.GetComponentInParent<PlayerKnockBack>();
 
-            MovePlayer hitPlayerTeam = player.gameObject.GetComponentInParent<MovePlayer>();
+            MovePlayer hitPlayer = player.gameObject.GetComponentInParent<MovePlayer>();
 
             bool isOnLeftSide; //var to store which side attacker is on so game can pick which way the victim is flung
 
@@ -258,7 +258,7 @@ public class PufferFish : MonoBehaviour, iFish
             {
                 icedPlayer.ArmorOff(1);
             }
-            else if (teamOfFish != hitPlayerTeam.myTeam)
+            else if (teamOfFish != hitPlayer.myTeam)
             {
                 playerKnockBack.DoKnockBack(knockbackTimer, knockbackDistance, isOnLeftSide, pufferFishDamage, PlayerThatThrewFish, hitStop);
             }
@@ -320,7 +320,7 @@ public class PufferFish : MonoBehaviour, iFish
     IEnumerator HitStopTime(float hitStop, float stunTimer, float knockbackDistance, bool isOnLeftSide)
     {
 
-        Vector2 victimSpeed = puffRB.velocity;
+        Vector2 savedVelocity = puffRB.velocity;
 
         puffRB.velocity = Vector2.zero;
 
@@ -328,7 +328,7 @@ public class PufferFish : MonoBehaviour, iFish
 
         yield return new WaitForSecondsRealtime(hitStop);
 
-        puffRB.velocity = victimSpeed;
+        puffRB.velocity = savedVelocity;
 
         animator.speed = 1;
 

@@ -49,9 +49,6 @@ public class ShrineDetectFish : MonoBehaviour
 
     public bool PickingFishOffShrine;
 
-    /// <summary>
-    /// minSliderValue is not read anywhere in this class.
-    /// </summary>
     float minSliderValue = 5;
 
     // Start is called before the first frame update

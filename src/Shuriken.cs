@@ -59,7 +59,7 @@ public class Shuriken : MonoBehaviour, iFish
         get { return PlayerHasFishManager.Fish.starFish; }
     }
 
-    private bool hitPlayer;
+    private bool hasHit;
 
     void Start()
     {
@@ -89,7 +89,7 @@ public class Shuriken : MonoBehaviour, iFish
 
     void MoveFish()
     {
-        if (!hitPlayer)
+        if (!hasHit)
         {
             if (isFacingRight)
             {
@@ -107,7 +107,7 @@ public class Shuriken : MonoBehaviour, iFish
 
     void OnTriggerEnter2D(Collider2D coll)
     {
-        if (coll.gameObject.CompareTag("Player") && !hitPlayer)
+        if (coll.gameObject.CompareTag("Player") && !hasHit)
         {
             audioManager.PlaySound("ShurikenHitPlayer");
             MoveFish();
@@ -115,10 +115,6 @@ public class Shuriken : MonoBehaviour, iFish
             IceBlockManager icedPlayer = coll.gameObject.GetComponentInChildren<IceBlockManager>();
 
             PlayerHealth playerHealth = coll.gameObject.GetComponentInChildren<PlayerHealth>();
-
-            PlayerKnockBack playerKnockBack = coll.gameObject.GetComponentInParent<PlayerKnockBack>();
-
-            MovePlayer hitPlayerTeam = coll.gameObject.GetComponentInParent<MovePlayer>();
 
             bool isOnLeftSide; //var to store which side attacker is on so game can pick which way the victim is flung
 
@@ -156,7 +152,7 @@ public class Shuriken : MonoBehaviour, iFish
 
         }
 
-        if (coll.gameObject.CompareTag("Boulder") && !hitPlayer)
+        if (coll.gameObject.CompareTag("Boulder") && !hasHit)
         {
             audioManager.PlaySound("ShurikenHitGround");
             float direction = Mathf.Sign((coll.gameObject.transform.position - transform.position).x);
@@ -165,14 +161,14 @@ public class Shuriken : MonoBehaviour, iFish
             Hit();
         }
 
-        if (coll.gameObject.CompareTag("Destructible") && !hitPlayer)
+        if (coll.gameObject.CompareTag("Destructible") && !hasHit)
         {
             audioManager.PlaySound("ShurikenHitGround");
             Destroy(coll.gameObject);
             Hit();
         }
 
-        if (coll.CompareTag("Floor") && !hitPlayer)
+        if (coll.CompareTag("Floor") && !hasHit)
         {
             audioManager.PlaySound("ShurikenHitGround");
             breakParticles.Play();
@@ -185,15 +181,15 @@ public class Shuriken : MonoBehaviour, iFish
     }
 
     /// <summary>
-    /// hitPlayer blocks any further trigger handling. The sprite and collider are switched off, but
+    /// hasHit blocks any further trigger handling. The sprite and collider are switched off, but
     /// the object lives 0.5 s more, since destroying it at once would also destroy the child break
     /// particles.
     /// </summary>
     void Hit()
     {
-        hitPlayer = true;
+        hasHit = true;
 
-        GameObject slashInst = Instantiate(slashEffect, transform.position, Quaternion.identity);
+        Instantiate(slashEffect, transform.position, Quaternion.identity);
 
         breakParticles.Play();
         renderer.color = invisible;

@@ -126,10 +126,6 @@ public class SwordFish : MonoBehaviour, iFish
 
             PlayerHealth playerHealth = coll.gameObject.GetComponentInChildren<PlayerHealth>();
 
-            PlayerKnockBack playerKnockBack = coll.gameObject.GetComponentInParent<PlayerKnockBack>();
-
-            MovePlayer hitPlayerTeam = coll.gameObject.GetComponentInParent<MovePlayer>();
-
             bool isOnLeftSide; //var to store which side attacker is on so game can pick which way the victim is flung
 
             //this code figures out which side attacker is on
@@ -211,6 +207,6 @@ public class SwordFish : MonoBehaviour, iFish
     void OnHit()
     {
         audioManager.PlaySound("SwordStab");
-        GameObject slashInst = Instantiate(slashEffect, transform.position, Quaternion.identity);
+        Instantiate(slashEffect, transform.position, Quaternion.identity);
     }
 }

@@ -6,8 +6,8 @@ public class UnarmedAttackDetect : MonoBehaviour
     [SerializeField]
     GameObject fishPrefab;
     GameObject fishInstance;
-    PlayerHasFishManager enemyDropScript;
-    PlayerHasFishManager playerDropScript;
+    PlayerHasFishManager enemyFishScript;
+    PlayerHasFishManager playerFishScript;
     FishDetectPickUp pickupFish;
     MovePlayer moveScript;
     Collider2D parentCollision;
@@ -31,16 +31,16 @@ public class UnarmedAttackDetect : MonoBehaviour
         audioManager = AudioManager.instance;
         // This sits on a child trigger of a player, so its fish and move scripts come from the
         // parent.
-        playerDropScript = gameObject.GetComponentInParent<PlayerHasFishManager>();
+        playerFishScript = gameObject.GetComponentInParent<PlayerHasFishManager>();
         moveScript = gameObject.GetComponentInParent<MovePlayer>();
     }
     private void OnTriggerEnter2D(Collider2D collision) {
         // Objects tagged Player must have a PlayerHasFishManager and a MovePlayer. Only an
         // opponent holding a fish can be robbed.
         if(collision.gameObject.CompareTag("Player")){
-            enemyDropScript = collision.gameObject.GetComponent<PlayerHasFishManager>();      
-            if(enemyDropScript.playerHasFish && collision.GetComponent<MovePlayer>().myTeam != moveScript.myTeam){
-                StealFish(playerDropScript, enemyDropScript);
+            enemyFishScript = collision.gameObject.GetComponent<PlayerHasFishManager>();      
+            if(enemyFishScript.playerHasFish && collision.GetComponent<MovePlayer>().myTeam != moveScript.myTeam){
+                StealFish(playerFishScript, enemyFishScript);
             }
         }
 
@@ -53,23 +53,24 @@ public class UnarmedAttackDetect : MonoBehaviour
         }
         if(collision.gameObject.GetComponent<FishDetectPickUp>() != null){
             if(collision.gameObject.GetComponent<FishDetectPickUp>().canFishBePickedUp){
-                collision.gameObject.GetComponent<FishDetectPickUp>().PickUpFish(playerDropScript);
+                collision.gameObject.GetComponent<FishDetectPickUp>().PickUpFish(playerFishScript);
             }
         }
         if(collision.gameObject.GetComponent<ShrineDetectFish>() != null){
-            // Only this shrine type requires the swiper's team; the other two give to anyone.
+            // Also matches an FFAShrine, whose SameTeam is always true; a plain team shrine gives
+            // only to its own team.
             if(collision.gameObject.GetComponent<ShrineDetectFish>().SameTeam(moveScript) && collision.gameObject.GetComponent<ShrineDetectFish>().SpecialFishIsOnShrine){
-                collision.gameObject.GetComponent<ShrineDetectFish>().GivethFish(playerDropScript);
+                collision.gameObject.GetComponent<ShrineDetectFish>().GivethFish(playerFishScript);
             }
         }
         if(collision.gameObject.GetComponent<OneFishShrine>() != null){
             if(collision.gameObject.GetComponent<OneFishShrine>().SpecialFishIsOnShrine){
-                collision.gameObject.GetComponent<OneFishShrine>().GivethOneFish(playerDropScript);
+                collision.gameObject.GetComponent<OneFishShrine>().GivethOneFish(playerFishScript);
             }
         }
         if(collision.gameObject.GetComponent<FFAShrine>() != null){
             if(collision.gameObject.GetComponent<FFAShrine>().SpecialFishIsOnShrine){
-                collision.gameObject.GetComponent<FFAShrine>().GivethFishForAll(playerDropScript);
+                collision.gameObject.GetComponent<FFAShrine>().GivethFishForAll(playerFishScript);
             }
         }
     }
@@ -87,14 +88,14 @@ public class UnarmedAttackDetect : MonoBehaviour
         enemyFishScript.getCollidersOfAllPlayers();
         enemyFishScript.LostMyFish();
         // Flipping the x scale points the steal particles the way the player faces.
-        if(playerDropScript.isFacingRight){
+        if(playerFishScript.isFacingRight){
             stealParticles.transform.localScale = new Vector3(1f,1,1);
         }else{
             stealParticles.transform.localScale =new Vector3(-1,1,1);
         }
         stealParticles.Play();
-        playerDropScript.playerHasFish = true;
-        playerDropScript.fishType = enemyDropScript.fishType;
+        playerFishScript.playerHasFish = true;
+        playerFishScript.fishType = enemyFishScript.fishType;
         //This is tracked in the scoreboard
         PlayerStoleFish?.Invoke(moveScript.controller.playerNum);
     }
