@@ -19,7 +19,7 @@ public class GameEventManager : MonoBehaviour
     private bool hasFirstSpecialFishBeenSummoned;
     
     private float matchTime;
-    private float firstSpecialFishSummoned;
+    private float firstSpecialFishSummonTime;
     private float totalSpecialFishWaitTime;
     private float averageSpecialFishWaitTime;
     private float joinSceneTime;
@@ -64,7 +64,7 @@ public class GameEventManager : MonoBehaviour
         SceneManager.sceneUnloaded += OnSceneUnloaded;
         PauseMenuManager.QuitButtonPressed += CheckQuit;
         ChallengeManager.PrepareAnalyticData += CheckFinishedChallenge;
-        RoundManager.StartingMatch += GetStageName;
+        RoundManager.StartingMatch += SetStageName;
         HitBoxKnockBack.PlayerAttackLanded += UpdateAttacks;
         GetFishAtPond.PlayerCaughtFish += UpdateFishCaught;
         UnarmedAttackDetect.PlayerStoleFish += UpdateFishStolen;
@@ -85,7 +85,7 @@ public class GameEventManager : MonoBehaviour
         SceneManager.sceneUnloaded -= OnSceneUnloaded;
         PauseMenuManager.QuitButtonPressed -= CheckQuit;
         ChallengeManager.PrepareAnalyticData -= CheckFinishedChallenge;
-        RoundManager.StartingMatch -= GetStageName;
+        RoundManager.StartingMatch -= SetStageName;
         HitBoxKnockBack.PlayerAttackLanded -= UpdateAttacks;
         GetFishAtPond.PlayerCaughtFish -= UpdateFishCaught;
         UnarmedAttackDetect.PlayerStoleFish -= UpdateFishStolen;
@@ -134,7 +134,7 @@ public class GameEventManager : MonoBehaviour
     {
         totalKOs = 0;
         matchTime = 0;
-        firstSpecialFishSummoned = 0;
+        firstSpecialFishSummonTime = 0;
         totalSpecialFishWaitTime = 0;
         averageSpecialFishWaitTime = 0;
 
@@ -245,7 +245,7 @@ public class GameEventManager : MonoBehaviour
                                record, success);
     }
 
-    private void GetStageName(string stage)
+    private void SetStageName(string stage)
     {
         stageName = stage;
     }
@@ -288,7 +288,7 @@ public class GameEventManager : MonoBehaviour
 
         if (!hasFirstSpecialFishBeenSummoned)
         {
-            firstSpecialFishSummoned = matchTime;
+            firstSpecialFishSummonTime = matchTime;
             hasFirstSpecialFishBeenSummoned = true;
         }
     }
@@ -354,7 +354,7 @@ public class GameEventManager : MonoBehaviour
         specialFishParameters.Add("icecreamfish_summoned", specialFishOfType[2]);
         specialFishParameters.Add("eel_summoned", specialFishOfType[3]);
         specialFishParameters.Add("average_wait", averageSpecialFishWaitTime);
-        specialFishParameters.Add("initial_summon", firstSpecialFishSummoned);
+        specialFishParameters.Add("initial_summon", firstSpecialFishSummonTime);
 
         Debug.Log(AnalyticsEvent.Custom("match_results", endMatchParameters));
         Debug.Log(AnalyticsEvent.Custom("blue_team_data", blueTeamParameters));

@@ -46,7 +46,7 @@ public class GameManager : MonoBehaviour
    private Image image;
    private MovePlayer moveScript;
    private int sdPlayers;
-   private ImageActive playerNumberImage;
+   private ImageActive imageActive;
    private InitializeHuds hud;
    private int numOfControllersJoined;
 
@@ -85,12 +85,12 @@ public class GameManager : MonoBehaviour
             if (!GlobalVars.suddenDeath || GlobalVars.tiedPlayers[p])
             {
                 playerInstance = Instantiate(playerPrefab, playerSpawnPoints[p].transform.position, playerPrefab.transform.rotation);
-                playerNumberImage = playerInstance.GetComponentInChildren<ImageActive>();
+                imageActive = playerInstance.GetComponentInChildren<ImageActive>();
 
                 //Apply team player number to instantiated player.
-                if (!GlobalVars.isFreeForAll) playerNumberImage.playerNumberImage.sprite =
+                if (!GlobalVars.isFreeForAll) imageActive.playerNumberImage.sprite =
                         teamNumberSprites[p];
-                else playerNumberImage.playerNumberImage.sprite = ffaNumberSprites[p];
+                else imageActive.playerNumberImage.sprite = ffaNumberSprites[p];
 
                 //Apply correct player model.
                 playerInstance.GetComponent<Animator>().runtimeAnimatorController = GlobalVars.cats[p].controller;
@@ -102,9 +102,9 @@ public class GameManager : MonoBehaviour
                     // In team play, slots 1 and 2 are orange and slots 0 and 3 are blue, which the
                     // analytics team sums rely on.
                     if (p == 1 || p == 2)
-                        playerInstance.GetComponent<MovePlayer>().myTeam = MovePlayer.Team.orange;
+                        moveScript.myTeam = MovePlayer.Team.orange;
                     else if (p == 0 || p == 3)
-                        playerInstance.GetComponent<MovePlayer>().myTeam = MovePlayer.Team.blue;
+                        moveScript.myTeam = MovePlayer.Team.blue;
                 }
                 else
                 {
@@ -118,19 +118,19 @@ public class GameManager : MonoBehaviour
                         case 2: assignTeam = MovePlayer.Team.orangetwo; break;
                         case 3: assignTeam = MovePlayer.Team.bluetwo; break;
                     }
-                    playerInstance.GetComponent<MovePlayer>().myTeam = assignTeam;
+                    moveScript.myTeam = assignTeam;
                 }
 
                 //Flip characters right depending on spawn location.
                 if (playerSpawnPoints[p].transform.position.x > 0.0f)
                 {
                     playerInstance.transform.localScale = new Vector3(-1.0f, 1.0f, 1.0f);
-                    playerNumberImage.playerNumberImage.transform.localScale = playerInstance.transform.localScale;
+                    imageActive.playerNumberImage.transform.localScale = playerInstance.transform.localScale;
                 }
                 else if (playerSpawnPoints[p].transform.position.x <= 0.0f)
                 {
                     playerInstance.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
-                    playerNumberImage.playerNumberImage.transform.localScale = playerInstance.transform.localScale;
+                    imageActive.playerNumberImage.transform.localScale = playerInstance.transform.localScale;
                 }
 
                 //Assigns correct controller.
@@ -143,8 +143,8 @@ public class GameManager : MonoBehaviour
                     }
                 }
 
-                // If no controller matched, the one left in moveScript from an earlier spawn is
-                // used.
+                // Every spawned player needs a matching controller; with none, controller is null
+                // here.
                 moveScript.controller.fishingIcon = playerInstance.GetComponentInChildren<ImageActive>().GetComponent<Image>();
                 moveScript.controller.SetInteractIcon();
                 playerInstance.GetComponentInChildren<PlayerHealth>().spawnPoint = playerSpawnPoints[p];

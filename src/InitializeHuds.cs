@@ -43,7 +43,7 @@ public class InitializeHuds : MonoBehaviour
         for (int i = 0; i < GlobalVars.players.Count; i++)
         {
             // Every panel goes under the first object tagged HUD.
-            hudInstance = Instantiate(hudPrefab, FindScoreBoard().transform);
+            hudInstance = Instantiate(hudPrefab, FindHud().transform);
             hudImage = FindPortrait();
 
             // The portrait is picked by the animator controller name; an unknown name leaves the
@@ -105,7 +105,7 @@ public class InitializeHuds : MonoBehaviour
                     // board.
                     if(basketScript.scoreScript != null)
                     {
-                        basket.GetComponent<BasketCatchFish>().scoreScript = scoreBoardScript;
+                        basketScript.scoreScript = scoreBoardScript;
                     }
                 }
             }
@@ -222,7 +222,7 @@ public class InitializeHuds : MonoBehaviour
         }
     }
 
-    GameObject FindScoreBoard()
+    GameObject FindHud()
     {
 
         return GameObject.FindGameObjectWithTag("HUD");

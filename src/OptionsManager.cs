@@ -29,7 +29,7 @@ public class OptionsManager : MonoBehaviour
     AudioMixer audioMixer;
 
 
-    private AudioManager audio;
+    private AudioManager audioManager;
     private int resolutionIndex;
     private int chosenWidth;
     private int chosenHeight;
@@ -74,7 +74,7 @@ public class OptionsManager : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        audio = AudioManager.instance;
+        audioManager = AudioManager.instance;
         toggle.isOn = isFullScreen;
         // Volumes are kept as whole steps from 0 to 10. For example, a multiplier of 0.5 gives
         // step 5.
@@ -87,7 +87,7 @@ public class OptionsManager : MonoBehaviour
     public void Toggle()
     {
         isFullScreen = toggle.isOn;
-        audio.PlaySound("ButtonClick");
+        audioManager.PlaySound("ButtonClick");
     }
 
     public void AddResolution()
@@ -103,7 +103,7 @@ public class OptionsManager : MonoBehaviour
         }
 
         SetResolution();
-        audio.PlaySound("ButtonClick");
+        audioManager.PlaySound("ButtonClick");
     }
 
     public void SubtractResolution()
@@ -119,12 +119,12 @@ public class OptionsManager : MonoBehaviour
         }
 
         SetResolution();
-        audio.PlaySound("ButtonClick");
+        audioManager.PlaySound("ButtonClick");
     }
 
     public void AddMusic()
     {
-        audio.PlaySound("ButtonClick");
+        audioManager.PlaySound("ButtonClick");
         if (music < 10)
         {
             music++;
@@ -135,7 +135,7 @@ public class OptionsManager : MonoBehaviour
 
     public void SubtractMusic()
     {
-        audio.PlaySound("ButtonClick");
+        audioManager.PlaySound("ButtonClick");
         if (music > 0)
         {
             music--;
@@ -146,7 +146,7 @@ public class OptionsManager : MonoBehaviour
 
     public void AddSFX()
     {
-        audio.PlaySound("ButtonClick");
+        audioManager.PlaySound("ButtonClick");
         if (sfx < 10)
         {
             sfx++;
@@ -157,7 +157,7 @@ public class OptionsManager : MonoBehaviour
 
     public void SubtractSFX()
     {
-        audio.PlaySound("ButtonClick");
+        audioManager.PlaySound("ButtonClick");
         if (sfx > 0)
         {
             sfx--;
@@ -177,7 +177,7 @@ public class OptionsManager : MonoBehaviour
 
     public void Apply()
     {
-        audio.PlaySound("ButtonClick");
+        audioManager.PlaySound("ButtonClick");
         sfxMultiplier = sfx * .1f;
         musicMultiplier = music * .1f;
         // The options are saved before the resolution is applied, using the step values as they

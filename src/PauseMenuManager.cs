@@ -40,7 +40,7 @@ public class PauseMenuManager : MonoBehaviour
         eventSystem.SetSelectedGameObject(null);
         //wait till next frame
         yield return null;
-        //reassing the default button as selected
+        //reassign the default button as selected
         eventSystem.SetSelectedGameObject(eventSystem.firstSelectedGameObject);
     }
 
@@ -113,8 +113,8 @@ public class PauseMenuManager : MonoBehaviour
         {
             // With no tagged object the search returns null, and reading gameObject then throws
             // the exception caught below.
-            GameObject gameManager = GameObject.FindGameObjectWithTag("RoundManager").gameObject;
-            Destroy(gameManager);
+            GameObject roundManagerObject = GameObject.FindGameObjectWithTag("RoundManager").gameObject;
+            Destroy(roundManagerObject);
         }
         catch (NullReferenceException)
         {

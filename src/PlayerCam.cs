@@ -189,37 +189,37 @@ public class PlayerCam : MonoBehaviour
         {
             // Shadows leave at once and words leave tweenDelay later. The fight banner reuses the
             // round banner's side positions.
-            lFightShadow.DOAnchorPos(leftRoundShadowPos, 0.25f);
-            rFightShadow.DOAnchorPos(rightRoundShadowPos, 0.25f);
-            lFight.DOAnchorPos(leftRoundWordPos, 0.25f).SetDelay(tweenDelay);
-            rFight.DOAnchorPos(rightRoundWordPos, 0.25f).SetDelay(tweenDelay);
+            lFightShadow.DOAnchorPos(leftRoundShadowPos, tweenSpeed);
+            rFightShadow.DOAnchorPos(rightRoundShadowPos, tweenSpeed);
+            lFight.DOAnchorPos(leftRoundWordPos, tweenSpeed).SetDelay(tweenDelay);
+            rFight.DOAnchorPos(rightRoundWordPos, tweenSpeed).SetDelay(tweenDelay);
         }
 
         void FightTextEnter(Vector2 centerShadowPos)
         {
             // Shadows arrive after tweenDelay and words after twice that, so each word lands on
             // its shadow. With 0.2 s, the shadows move at 0.2–0.45 s and the words at 0.4–0.65 s.
-            lFightShadow.DOAnchorPos(centerShadowPos, 0.25f).SetDelay(tweenDelay);
-            rFightShadow.DOAnchorPos(centerShadowPos, 0.25f).SetDelay(tweenDelay);
-            lFight.DOAnchorPos(centerRoundWordPos, 0.25f).SetDelay(tweenDelay * 2);
-            rFight.DOAnchorPos(centerRoundWordPos, 0.25f).SetDelay(tweenDelay * 2);
+            lFightShadow.DOAnchorPos(centerShadowPos, tweenSpeed).SetDelay(tweenDelay);
+            rFightShadow.DOAnchorPos(centerShadowPos, tweenSpeed).SetDelay(tweenDelay);
+            lFight.DOAnchorPos(centerRoundWordPos, tweenSpeed).SetDelay(tweenDelay * 2);
+            rFight.DOAnchorPos(centerRoundWordPos, tweenSpeed).SetDelay(tweenDelay * 2);
         }
 
         void RoundTextExit()
         {
-            roundShadow.DOAnchorPos(leftRoundShadowPos, 0.25f);
-            roundNumShadow.DOAnchorPos(rightRoundShadowPos, 0.25f);
-            roundWord.DOAnchorPos(leftRoundWordPos, 0.25f).SetDelay(tweenDelay);
-            roundNumWord.DOAnchorPos(rightRoundWordPos, 0.25f).SetDelay(tweenDelay);
+            roundShadow.DOAnchorPos(leftRoundShadowPos, tweenSpeed);
+            roundNumShadow.DOAnchorPos(rightRoundShadowPos, tweenSpeed);
+            roundWord.DOAnchorPos(leftRoundWordPos, tweenSpeed).SetDelay(tweenDelay);
+            roundNumWord.DOAnchorPos(rightRoundWordPos, tweenSpeed).SetDelay(tweenDelay);
         }
 
         void RoundTextEnter()
         {
             // Shadows move first and words follow tweenDelay later, so the words settle over them.
-            roundShadow.DOAnchorPos(centerRoundShadowPos, 0.25f);
-            roundNumShadow.DOAnchorPos(centerRoundNumShadowPos, 0.25f);
-            roundWord.DOAnchorPos(centerRoundWordPos, 0.25f).SetDelay(tweenDelay);
-            roundNumWord.DOAnchorPos(centerRoundNumPos, 0.25f).SetDelay(tweenDelay);
+            roundShadow.DOAnchorPos(centerRoundShadowPos, tweenSpeed);
+            roundNumShadow.DOAnchorPos(centerRoundNumShadowPos, tweenSpeed);
+            roundWord.DOAnchorPos(centerRoundWordPos, tweenSpeed).SetDelay(tweenDelay);
+            roundNumWord.DOAnchorPos(centerRoundNumPos, tweenSpeed).SetDelay(tweenDelay);
         }
 
         /// <summary>

@@ -87,11 +87,11 @@ public class RoundManager : MonoBehaviour
             {
                 // Bumpers press the round buttons through onClick, so the sound and range clamp
                 // run as for a click.
-                decrementBtn.GetComponent<Button>().onClick.Invoke();
+                decrementBtn.onClick.Invoke();
             }
             if (Input.GetButtonDown(rightBumper))
             {
-                incrementBtn.GetComponent<Button>().onClick.Invoke();
+                incrementBtn.onClick.Invoke();
             }
 
         }

@@ -9,14 +9,14 @@ public class RoundStarsManager : MonoBehaviour
     /// exist.
     /// </summary>
     [HideInInspector] public GameObject Prefab;
-    private RoundManager rounds;
+    private RoundManager roundManager;
     private GameObject starInstance;
     private Animator anim;
     // Start is called before the first frame update
     void Start()
     {
         // Needs an object tagged "RoundManager" carrying that component.
-        rounds = GameObject.FindGameObjectWithTag("RoundManager").GetComponent<RoundManager>();
+        roundManager = GameObject.FindGameObjectWithTag("RoundManager").GetComponent<RoundManager>();
         SpawnStarsForRoundsWon();
     }
 
@@ -29,14 +29,14 @@ public class RoundStarsManager : MonoBehaviour
         {
             if(team == MovePlayer.Team.orange)
             {
-                for (int i = 0; i < rounds.roundsWonLeftTeam; i++)
+                for (int i = 0; i < roundManager.roundsWonLeftTeam; i++)
                 {
                     starInstance = Instantiate(Prefab, gameObject.transform);
                 }
             }
             else if (team == MovePlayer.Team.blue)
             {
-                for (int i = 0; i < rounds.roundsWonRightTeam; i++)
+                for (int i = 0; i < roundManager.roundsWonRightTeam; i++)
                 {
                     starInstance = Instantiate(Prefab, gameObject.transform);
                 }
@@ -44,7 +44,7 @@ public class RoundStarsManager : MonoBehaviour
         }
         else
         {
-            for (int i = 0; i < rounds.GetRoundsWon(team); i++)
+            for (int i = 0; i < roundManager.GetRoundsWon(team); i++)
             {
                 starInstance = Instantiate(Prefab, transform);
 

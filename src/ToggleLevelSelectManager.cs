@@ -285,8 +285,8 @@ public class ToggleLevelSelectManager : MonoBehaviour
         List<Toggle> toggles = new List<Toggle>();
         // Must run before the loop, because it sets parentPanel, levelPreviews and levelNames,
         // which the loop reads.
-        int amount = SetToggleData(levelType);
-        for (int i = 0; i < amount; i++)
+        int toggleCount = SetToggleData(levelType);
+        for (int i = 0; i < toggleCount; i++)
         {
             var toggle = Instantiate(togglePrefab, parentPanel.transform);
             toggle.GetComponent<LevelSelectToggle>().SetAttributes(levelPreviews[i], levelNames[i]);
@@ -306,46 +306,45 @@ public class ToggleLevelSelectManager : MonoBehaviour
     /// </summary>
     private int SetToggleData(int levelType)
     {
-        int amount = 0;
-        int amount2 = 0;
-        int amount3 = 0;
+        int previewCount = 0;
+        int nameCount = 0;
+        int sceneCount = 0;
         switch (levelType)
         {
             case 0:
-                amount = classicLevelPreviews.Count;
-                amount2 = classicLevelNames.Count;
-                amount3 = classicSceneNames.Count;
+                previewCount = classicLevelPreviews.Count;
+                nameCount = classicLevelNames.Count;
+                sceneCount = classicSceneNames.Count;
                 levelPreviews = classicLevelPreviews;
                 levelNames = classicLevelNames;
                 parentPanel = classicBackgroundPanel;
                 break;
             case 1:
-                amount = partyLevelPreviews.Count;
-                amount2 = partyLevelNames.Count;
-                amount3 = partySceneNames.Count;
+                previewCount = partyLevelPreviews.Count;
+                nameCount = partyLevelNames.Count;
+                sceneCount = partySceneNames.Count;
                 levelPreviews = partyLevelPreviews;
                 levelNames = partyLevelNames;
                 parentPanel = partyBackgroundPanel;
                 break;
             case 2:
-                amount = ffaLevelPreviews.Count;
-                amount2 = ffaLevelNames.Count;
-                amount3 = ffaSceneNames.Count;
+                previewCount = ffaLevelPreviews.Count;
+                nameCount = ffaLevelNames.Count;
+                sceneCount = ffaSceneNames.Count;
                 levelPreviews = ffaLevelPreviews;
                 levelNames = ffaLevelNames;
                 parentPanel = ffaBackgroundPanel;
                 break;
             case 3:
-                amount = eventLevelPreviews.Count;
-                amount2 = eventLevelNames.Count;
-                amount3 = eventSceneNames.Count;
+                previewCount = eventLevelPreviews.Count;
+                nameCount = eventLevelNames.Count;
+                sceneCount = eventSceneNames.Count;
                 levelPreviews = eventLevelPreviews;
                 levelNames = eventLevelNames;
                 parentPanel = eventBackgroundPanel;
                 break;
         }
-        int ok = Mathf.Min(amount, amount2, amount3);
-        return ok;
+        return Mathf.Min(previewCount, nameCount, sceneCount);
     }
 
     public void MousedOverAButton()
@@ -353,7 +352,7 @@ public class ToggleLevelSelectManager : MonoBehaviour
         audioManager.PlaySound("ButtonHover");
     }
 
-    void MousedOverAButton(BaseEventData arg0)
+    void MousedOverAButton(BaseEventData eventData)
     {
         MousedOverAButton();
     }
@@ -362,7 +361,7 @@ public class ToggleLevelSelectManager : MonoBehaviour
    /// Runs on every value change of any toggle, whether it turned on or off. It queues the first
    /// toggle in the active list that is on, so only one level is added per call.
    /// </summary>
-   public void SelectedALevel(bool unnecessaryButOkay)
+   public void SelectedALevel(bool isOn)
    {
         // While the 0.2 s cooldown runs, the call is ignored completely: no sound plays and
         // nothing is queued.

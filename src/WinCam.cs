@@ -97,7 +97,7 @@ public class WinCam : MonoBehaviour
         // Once set, this runs every frame: the text, the score hiding and the camera switch are
         // reapplied each time. particlesPlaying keeps the particles to a single spawn.
         if(startWinCamera){
-            SetTextToDeclaireWinner();
+            SetTextToDeclareWinner();
             // In sudden death the scores stay visible.
             if(scores != null && !GlobalVars.suddenDeath){
                MakeScoreInvisible();
@@ -207,7 +207,7 @@ public class WinCam : MonoBehaviour
     /// <summary>
     /// Sets the text  for the winning player and changes the color. 
     /// </summary>
-    private void SetTextToDeclaireWinner(){
+    private void SetTextToDeclareWinner(){
         winText = winningPlayers[0].gameObject.GetComponentInChildren<TextMeshProUGUI>();
         winText.color = Color.white;
         // Later assignments override earlier ones. With four controllers in team play, the team
@@ -308,7 +308,7 @@ public class WinCam : MonoBehaviour
             }else{
                 // This is called for its effect on tie and GlobalVars.tiedPlayers. The winner
                 // itself comes from GlobalVars.winningTeamFFA.
-                MovePlayer.Team winningTeam = FindWinningTeam();
+                FindWinningTeam();
                 if(!tie){
                     //Adds the first player of the winning team to the player list 
                     foreach(GameObject player in GlobalVars.players){
@@ -337,18 +337,18 @@ public class WinCam : MonoBehaviour
         
     }
     private MovePlayer.Team FindWinningTeam(){
-       // Teams 0 to 3 are read as MovePlayer.Team values. Because numWins starts at 0, a team with
+       // Teams 0 to 3 are read as MovePlayer.Team values. Because mostWins starts at 0, a team with
        // no wins can only count as tied, and if nobody has won, tie ends true.
-       MovePlayer.Team player = MovePlayer.Team.orange;
+       MovePlayer.Team winningTeam = MovePlayer.Team.orange;
        // The first pass always sets tie one way or the other, so a value from an earlier call
        // never survives.
-       int numWins = 0;
+       int mostWins = 0;
        for (int i = 0; i < 4; i++){
             int wins =  roundManager.GetRoundsWon((MovePlayer.Team)i);
-            if(wins > numWins){
-                numWins = wins;
+            if(wins > mostWins){
+                mostWins = wins;
                 tie = false;
-                player = (MovePlayer.Team)i;
+                winningTeam = (MovePlayer.Team)i;
                 //Clears all tied flags
                 for (int b = 0; b < 4; b++){
                     GlobalVars.tiedPlayers[b] = false;
@@ -371,7 +371,7 @@ public class WinCam : MonoBehaviour
                     default:
                         break;
                 }
-            }else if(wins == numWins){
+            }else if(wins == mostWins){
                 switch(i){
                     case 0:
                         GlobalVars.tiedPlayers[1] = true;
@@ -391,6 +391,6 @@ public class WinCam : MonoBehaviour
                 tie = true;
             }
         }
-        return player;
+        return winningTeam;
     }
 }
