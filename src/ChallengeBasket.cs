@@ -41,9 +41,8 @@ public class ChallengeBasket : ChallengeListener
 		//to get the script
 		dropFish = player.GetComponent<PlayerHasFishManager>();
 
-		//get player number to check which button the player pressed
+		//get the player's interact button to check which button the player pressed
 		moveScript = player.gameObject.GetComponent<MovePlayer>();
-		int thePlayerNumber = moveScript.controller.playerNum;
 		string interactButton = moveScript.controller.interactButtonName;
 
 		if (dropFish.playerHasFish)

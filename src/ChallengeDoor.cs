@@ -68,25 +68,25 @@ public class ChallengeDoor : MonoBehaviour
     {
         string formattedRecord = "00:00.00";
         // A stage with no saved record shows zero in its format.
-        if (!ChallengeParameters.challengeStageRecords.TryGetValue(this.ChallengeSceneName, out float timeRecord))
+        if (!ChallengeParameters.challengeStageRecords.TryGetValue(this.ChallengeSceneName, out float record))
         {
-            timeRecord = 0f;
+            record = 0f;
         }
 
         switch (this.challengeType)
         {
             case ChallengeManager.ChallengeType.Score:
-                formattedRecord = timeRecord.ToString() + " Targets";
+                formattedRecord = record.ToString() + " Targets";
                 break;
             case ChallengeManager.ChallengeType.Survival:
-                formattedRecord = timeRecord.ToString() + "% Health";
+                formattedRecord = record.ToString() + "% Health";
                 break;
             case ChallengeManager.ChallengeType.Time:
             case ChallengeManager.ChallengeType.Target:
                 // Example: 125.456 seconds gives 2 minutes and 5.46 seconds, shown as 02:05.46.
-                double roundedRecord = System.Math.Round(timeRecord, 2);
-                double dotDotDotSeconds = System.Math.Max(0, roundedRecord % 60);
-                formattedRecord = string.Format("{0:00}:{1:00.00}", System.Math.Max(0, System.Math.Floor(roundedRecord / 60)), dotDotDotSeconds);
+                double roundedRecord = System.Math.Round(record, 2);
+                double seconds = System.Math.Max(0, roundedRecord % 60);
+                formattedRecord = string.Format("{0:00}:{1:00.00}", System.Math.Max(0, System.Math.Floor(roundedRecord / 60)), seconds);
                 break;
         }
 

@@ -192,26 +192,26 @@ public class ChallengeManager : MonoBehaviour
         }
 
         // Passing true means a run still in progress gets a tier instead of -1.
-        float checkTrophy = CheckTrophyType(true, out currentScore);
+        float previewTrophy = CheckTrophyType(true, out currentScore);
         // For Score a higher score is better, so the preview shows the next tier to reach rather
         // than the one already passed. For example, 0 of 3 goals met gives -1 and the preview
         // shows bronze.
-        if (challengeType == ChallengeType.Score && checkTrophy < 2)
+        if (challengeType == ChallengeType.Score && previewTrophy < 2)
         { 
-            checkTrophy += 1;
+            previewTrophy += 1;
         }
 
         // For Time and Target, -1 means even the bronze time has been passed, so the preview is
         // hidden.
-        if (checkTrophy == -1)
+        if (previewTrophy == -1)
         {
             activeTrophyPanel.SetActive(false);
         }
         else
         {
-            activeTrophyImage.sprite = trophySprites[(int)checkTrophy];
+            activeTrophyImage.sprite = trophySprites[(int)previewTrophy];
 
-            activeTrophyText.text = FormatScoreText(trophyGoals[(int)checkTrophy]);
+            activeTrophyText.text = FormatScoreText(trophyGoals[(int)previewTrophy]);
         }
 
     }
@@ -276,9 +276,9 @@ public class ChallengeManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The doit flag is ignored, so any countdown result releases the player.
+    /// The result is ignored, so any countdown result releases the player.
     /// </summary>
-    void LetPlayerMove(bool doit)
+    void LetPlayerMove(bool result)
     {
         moveScript._currentPlayerState = MovePlayer.PlayerState.normal;
     }
@@ -306,14 +306,14 @@ public class ChallengeManager : MonoBehaviour
                     // was, which is false unless set earlier in this scene.
                     newRecord = ChallengeParameters.CompareRecords(highScoreBoard.Score, resultTrophy);
                 }
-                PrepareAnalyticData?.Invoke((float)highScoreBoard.Score, success);
+                PrepareAnalyticData?.Invoke(highScoreBoard.Score, success);
                 break;
             case ChallengeType.Survival:
                 if (success)
                 {
                     newRecord = ChallengeParameters.CompareRecords(playerHealth.GetHealthPercentage(), resultTrophy);
                 }
-                PrepareAnalyticData?.Invoke((float)playerHealth.GetHealthPercentage(), success);
+                PrepareAnalyticData?.Invoke(playerHealth.GetHealthPercentage(), success);
                 break;
             case ChallengeType.Time:
             case ChallengeType.Target:
@@ -418,7 +418,7 @@ public class ChallengeManager : MonoBehaviour
     //Return the index of the trophy goal the challenge crossed for the player.
     float CheckTrophyType(bool success, out float score)
     {
-        float trophyType = -1;
+        float trophyIndex = -1;
         
         score = -1;
 
@@ -426,11 +426,11 @@ public class ChallengeManager : MonoBehaviour
         {
             case ChallengeType.Score:
                 score = highScoreBoard.Score;
-                foreach (float f in trophyGoals)
+                foreach (float goal in trophyGoals)
                 {
-                    if (score >= f)
+                    if (score >= goal)
                     {
-                        trophyType++;
+                        trophyIndex++;
                     }
                 }
 
@@ -438,11 +438,11 @@ public class ChallengeManager : MonoBehaviour
 
             case ChallengeType.Survival:
                 score = playerHealth.GetHealthPercentage();
-                foreach (float f in trophyGoals)
+                foreach (float goal in trophyGoals)
                 {
-                    if (score >= f)
+                    if (score >= goal)
                     {
-                        trophyType++;
+                        trophyIndex++;
                     }
                 }
                 break;
@@ -450,13 +450,13 @@ public class ChallengeManager : MonoBehaviour
             case ChallengeType.Time:
             case ChallengeType.Target:
                 score = bestTimeTimer.CurrentTime;
-                foreach (float f in trophyGoals)
+                foreach (float goal in trophyGoals)
                 {
                     // Adds 0.01 seconds of tolerance so a time that shows as equal to the goal
                     // after rounding to hundredths still counts.
-                    if (score < f + 0.01f)
+                    if (score < goal + 0.01f)
                     {
-                        trophyType++;
+                        trophyIndex++;
                     }
                 }
                 break;
@@ -466,7 +466,7 @@ public class ChallengeManager : MonoBehaviour
         if (!success)
             return -1;
 
-        return trophyType;
+        return trophyIndex;
     }
 
     public void RetryButton()

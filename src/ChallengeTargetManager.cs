@@ -25,7 +25,7 @@ public class ChallengeTargetManager : Challenge
 
     bool shouldManageTargets;
     bool activelySpawningTargets;
-    float lastSpawnedTargets;
+    float lastSpawnTime;
 
     public override event System.Action<bool> ChallengeResult;
 
@@ -42,7 +42,7 @@ public class ChallengeTargetManager : Challenge
             {
                 // Starts with half the maximum number of targets. Integer division rounds down
                 // first, so 5 gives 2.
-                StartCoroutine(SpawnTargets(Mathf.RoundToInt((float)(maxTargetsAtOnce / 2))));
+                StartCoroutine(SpawnTargets(Mathf.RoundToInt(maxTargetsAtOnce / 2)));
             }
             else
             {
@@ -50,7 +50,7 @@ public class ChallengeTargetManager : Challenge
             }
         }
 
-        lastSpawnedTargets = Time.time;
+        lastSpawnTime = Time.time;
         
     }
 
@@ -122,7 +122,7 @@ public class ChallengeTargetManager : Challenge
             scoreBoard.IncreaseScore(oldTargetCount - activeTargets.Count);
         }
 
-        if (activeTargets.Count < maxTargetsAtOnce && !activelySpawningTargets && Time.time - lastSpawnedTargets >= targetSpawnDelay)
+        if (activeTargets.Count < maxTargetsAtOnce && !activelySpawningTargets && Time.time - lastSpawnTime >= targetSpawnDelay)
         {
 
             int numberToSpawn = 0;
@@ -193,7 +193,7 @@ public class ChallengeTargetManager : Challenge
         }
 
         activelySpawningTargets = false;
-        lastSpawnedTargets = Time.time;
+        lastSpawnTime = Time.time;
     }
 
     protected override void HandleActivationEvent(bool result)

@@ -112,11 +112,9 @@ public class ChallengeTimer : Challenge
 
     void SetText()
     {
-        string stringTime = CurrentTime.ToString();
-
         double time = System.Math.Round(CurrentTime, 2);
         double seconds = System.Math.Max(0, time % 60);
-        stringTime = string.Format("{0:00}:{1:00.00}", System.Math.Max(0, System.Math.Floor(time / 60)), seconds);
+        string stringTime = string.Format("{0:00}:{1:00.00}", System.Math.Max(0, System.Math.Floor(time / 60)), seconds);
 
         text.text = stringTime;
     }

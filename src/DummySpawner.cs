@@ -26,7 +26,7 @@ public class DummySpawner : ChallengeListener
     [SerializeField]
     float resetStateTimer = 1f;
     GameObject dummyInstance;
-    float previousStateCheck;
+    float lastStateChangeTime;
     ColorPaletteSwapper dummyPaletteSwapper;
 
     bool shouldSpawnDummy_UseProperty;
@@ -61,7 +61,7 @@ public class DummySpawner : ChallengeListener
         }
         // Reapplies dummyState at most once per resetStateTimer. Any other state set on the dummy
         // is overridden after up to 1 second by default.
-        if (dummyInstance != null && dummyInstance.GetComponent<PlayerStateManager>().AnimationState != dummyState && Time.time - previousStateCheck >= resetStateTimer) // Temporary fix for state not staying for more than one frame
+        if (dummyInstance != null && dummyInstance.GetComponent<PlayerStateManager>().AnimationState != dummyState && Time.time - lastStateChangeTime >= resetStateTimer) // Temporary fix for state not staying for more than one frame
         {
             SetDummyState();
         }
@@ -101,7 +101,7 @@ public class DummySpawner : ChallengeListener
     private void SetDummyState()
     {
         // Stamped on every apply, so the Update timer counts from the latest reapply.
-        previousStateCheck = Time.time;
+        lastStateChangeTime = Time.time;
         dummyInstance.GetComponent<PlayerStateManager>().AnimationState = dummyState;
         switch (dummyState)
         {

@@ -26,7 +26,7 @@ public class EventTargetManager : MonoBehaviour
     private List<EventTarget> activeTargets;
     private List<ScoreBoard> scores;
     private bool activelySpawningTargets;
-    private float lastSpawnedTargets;
+    private float lastSpawnTime;
     private int targetScore = 1;
     private bool shouldManageTargets = true;
 
@@ -43,7 +43,7 @@ public class EventTargetManager : MonoBehaviour
             SpawnPresetTargets();
         }
 
-        lastSpawnedTargets = Time.time;
+        lastSpawnTime = Time.time;
     }
 
     private void OnEnable()
@@ -92,7 +92,6 @@ public class EventTargetManager : MonoBehaviour
 
     private void CheckPresetTargets()
     {
-        int tempCount = activeTargets.Count;
         activeTargets.RemoveAll(t => t == null);
         if (activeTargets.Count <= 0) //all targets are destroyed
         {
@@ -102,9 +101,8 @@ public class EventTargetManager : MonoBehaviour
 
     private void CheckSpawningTargets()
     {
-        int tempCount = activeTargets.Count;
         activeTargets.RemoveAll(t => t == null);
-        if (activeTargets.Count < maxTargetsAtOnce && !activelySpawningTargets && (Time.time - lastSpawnedTargets) >= targetSpawnDelay)
+        if (activeTargets.Count < maxTargetsAtOnce && !activelySpawningTargets && (Time.time - lastSpawnTime) >= targetSpawnDelay)
         {
             int targetsToSpawn = 0;
             int missingTargets = maxTargetsAtOnce - activeTargets.Count;
@@ -162,12 +160,12 @@ public class EventTargetManager : MonoBehaviour
         }
 
         activelySpawningTargets = false;
-        lastSpawnedTargets = Time.time;
+        lastSpawnTime = Time.time;
     }
 
-    public void SetScoreBoards(List<ScoreBoard> s)
+    public void SetScoreBoards(List<ScoreBoard> scoreBoards)
     {
-        scores = s;
+        scores = scoreBoards;
     }
 
     private void HandleTargetBroken(MovePlayer playerWhoBroke)

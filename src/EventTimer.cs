@@ -79,21 +79,20 @@ public class EventTimer : MonoBehaviour
         }
     }
 
-    public void SetScoreBoards(List<ScoreBoard> s)
+    public void SetScoreBoards(List<ScoreBoard> scoreBoards)
     {
-        scores = s;
+        scores = scoreBoards;
     }
 
     private void SetText()
     {
-        string time = CurrentTime.ToString();
         // Rounding to two places and clamping at 0 keeps the last frame of a countdown from
         // showing a negative value.
         double rounded = Math.Round(CurrentTime, 2);
         double seconds = Math.Max(0, rounded % 60);
 
         // Formats as minutes:seconds, for example 75.5 s shows as 01:15.50.
-        time = string.Format("{0:00}:{1:00.00}", Math.Max(0, Math.Floor(rounded / 60)), seconds);
+        string time = string.Format("{0:00}:{1:00.00}", Math.Max(0, Math.Floor(rounded / 60)), seconds);
 
         text.text = time;
     }
@@ -117,17 +116,17 @@ public class EventTimer : MonoBehaviour
         MovePlayer.Team winningTeam = MovePlayer.Team.orangetwo;
 
 
-        foreach (ScoreBoard s in scores)
+        foreach (ScoreBoard board in scores)
         {
-            if (s.Score > highScore)
+            if (board.Score > highScore)
             {
-                highScore = s.Score;
-                winningTeam = s.scoreBoardTeam;
+                highScore = board.Score;
+                winningTeam = board.scoreBoardTeam;
                 // A later higher score clears a tie found among lower scores.
                 scoreTied = false;
             }
 
-            else if (s.Score == highScore)
+            else if (board.Score == highScore)
             {
                 // This also flags a tie between lower boards seen before the leader, so only the
                 // visiting order decides it.

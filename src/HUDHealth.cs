@@ -171,8 +171,8 @@ public class HUDHealth : MonoBehaviour
         // Logs the values every time it is called.
         Debug.Log("Current Health: " + currentHealth);
         Debug.Log("Max Health: " + maxHealth);
-        Debug.Log(Mathf.RoundToInt(100 * ((float)currentHealth / (float)maxHealth)) + "% Health");
+        Debug.Log(Mathf.RoundToInt(100 * ((float)currentHealth / maxHealth)) + "% Health");
         // Example: 37 of 100 gives 37; 1 of 3 gives 33.
-        return Mathf.RoundToInt(100 * ((float)currentHealth / (float)maxHealth));
+        return Mathf.RoundToInt(100 * ((float)currentHealth / maxHealth));
     }
 }

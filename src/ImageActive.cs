@@ -5,7 +5,7 @@ public class ImageActive : MonoBehaviour {
     [HideInInspector]
     public Image playerNumberImage;
     SpriteRenderer[] dirArrows;
-    Color nowColor;
+    Color shownColor;
     Color invisible;
     [HideInInspector]
     public bool ImageIsOn;
@@ -18,7 +18,7 @@ public class ImageActive : MonoBehaviour {
         gamePadImage = gameObject.GetComponent<Image>();
         // The colour set in the editor is kept so the prompt can be shown again after being
         // hidden.
-        nowColor = gamePadImage.color;
+        shownColor = gamePadImage.color;
         invisible = new Color(0, 0, 0, 0);
         gamePadImage.color = invisible;
         playerNumberScript = playerNumberImage.gameObject.GetComponent<PlayerNumberTimer>();
@@ -34,7 +34,7 @@ public class ImageActive : MonoBehaviour {
     public void TurnInteractImageOn()
     {
         // Uses the first sprite in buttons; the player number is hidden while any prompt shows.
-        gamePadImage.color = nowColor;
+        gamePadImage.color = shownColor;
 
         gamePadImage.sprite = buttons[0];
         playerNumberScript.TurnOff();
@@ -45,9 +45,9 @@ public class ImageActive : MonoBehaviour {
     {
         for (int i = 0; i < dirArrows.Length; i++)
         {
-            dirArrows[i].color = nowColor;
+            dirArrows[i].color = shownColor;
         }
-        gamePadImage.color = nowColor;
+        gamePadImage.color = shownColor;
         // Needs at least four sprites in buttons.
         gamePadImage.sprite = buttons[3];
         playerNumberScript.TurnOff();

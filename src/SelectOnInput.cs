@@ -8,7 +8,7 @@ public class SelectOnInput : MonoBehaviour
 {
     [SerializeField] public EventSystem myEventSystem;
     [SerializeField] private GameObject selectedObject;
-    bool ifMenuActive;
+    bool wasMenuActive;
     /// <summary>
     /// When selectedObject becomes active, this starts the coroutine once, so the first button is
     /// selected and the player can then move on from it.
@@ -16,11 +16,11 @@ public class SelectOnInput : MonoBehaviour
     private void Update()
     {
         //to see if panel has just become active
-        if(selectedObject.active == true && ifMenuActive == false)
+        if(selectedObject.active == true && wasMenuActive == false)
         {
             StartCoroutine(highlightBtn());
         }
-        ifMenuActive = selectedObject.active;
+        wasMenuActive = selectedObject.active;
     }
 
     /// <summary>

@@ -102,13 +102,13 @@ public class SinglePlayerLobbyManager : MonoBehaviour
         // Index 0 is the plain spawn point; door children follow, so doorNumber n picks the nth
         // door.
         playerSpawnPoints.Add(playerSpawnPoint);
-        foreach (Transform doors in doorsParent.GetComponentsInChildren<Transform>())
+        foreach (Transform door in doorsParent.GetComponentsInChildren<Transform>())
         {
             // GetComponentsInChildren also returns doorsParent itself and grandchildren; only
             // direct children count as doors.
-            if (doors.parent == doorsParent)
+            if (door.parent == doorsParent)
             {
-                playerSpawnPoints.Add(doors);
+                playerSpawnPoints.Add(door);
             }
         }
     }
@@ -133,22 +133,22 @@ public class SinglePlayerLobbyManager : MonoBehaviour
     {
         // The last character of the button name is the slot, e.g. "Ps4Jump3" gives joystick index
         // 2.
-        string keyLastNum = joinName.Substring(joinName.Length - 1, 1);
-        int keyNumber = int.Parse(keyLastNum) - 1;
+        string slotDigit = joinName.Substring(joinName.Length - 1, 1);
+        int joystickIndex = int.Parse(slotDigit) - 1;
         if (joinName.Contains("Keyboard"))
         {
             return true;
         }
         // Throws if fewer joysticks are connected than the slot number.
-        string joystickNumber = Input.GetJoystickNames()[keyNumber];
+        string joystickName = Input.GetJoystickNames()[joystickIndex];
 
         // The joystick name length is used to tell pad types apart, so a PS4 button on a slot
         // whose name has the Xbox-pad length is refused and vice versa.
-        if (joinName.Contains("Ps4") && joystickNumber.Length == 33)
+        if (joinName.Contains("Ps4") && joystickName.Length == 33)
         {
             return false;
         }
-        else if(joinName.Contains("Xbox") && joystickNumber.Length == 19)
+        else if(joinName.Contains("Xbox") && joystickName.Length == 19)
         {
             return false;
         }
@@ -163,10 +163,10 @@ public class SinglePlayerLobbyManager : MonoBehaviour
             return;
         }
 
-        string intCheck = joinName.Substring(joinName.Length - 1, 1);
+        string slotDigit = joinName.Substring(joinName.Length - 1, 1);
         // Every non-keyboard entry containing this digit is dropped, covering both Xbox and Ps4
         // names for the same slot.
-        int keyNumber = int.Parse(intCheck);
+        int slotNumber = int.Parse(slotDigit);
         
         for (int i = 0; i < joinButtons.Count; i++)
         {
@@ -174,7 +174,7 @@ public class SinglePlayerLobbyManager : MonoBehaviour
             {
                 continue;
             }
-            if (joinButtons[i].Contains(keyNumber.ToString()))
+            if (joinButtons[i].Contains(slotNumber.ToString()))
             {
                 // RemoveAt without stepping i back skips the entry that slides into slot i.
                 joinButtons.RemoveAt(i);
@@ -194,9 +194,9 @@ public class SinglePlayerLobbyManager : MonoBehaviour
         playerInstance.GetComponentInChildren<ImageActive>().playerNumberImage.sprite = playerNumberSprite;
         moveScript._currentPlayerState = MovePlayer.PlayerState.dying; // forces player to recognize current ability as current
         moveScript.curCharIndex = 0;
-        foreach (var cameras in movingCinemachineCameras)
+        foreach (var vCam in movingCinemachineCameras)
         {
-            cameras.Follow = playerInstance.transform;
+            vCam.Follow = playerInstance.transform;
         }
         // Removed so the multiplayer on-screen clamp does not fight the following cameras.
         Destroy(playerInstance.GetComponent<KeepPlayerOnScreen>());
@@ -218,9 +218,9 @@ public class SinglePlayerLobbyManager : MonoBehaviour
         moveScript.controller.SetInteractIcon();
         playerInstance.GetComponent<Animator>().runtimeAnimatorController = GlobalVars.cats[0].controller;
         playerInstance.GetComponentInChildren<ImageActive>().playerNumberImage.sprite = playerNumberSprite;
-        foreach (var cameras in movingCinemachineCameras)
+        foreach (var vCam in movingCinemachineCameras)
         {
-            cameras.Follow = playerInstance.transform;
+            vCam.Follow = playerInstance.transform;
         }
         Destroy(playerInstance.GetComponent<KeepPlayerOnScreen>());
         joinPanel.SetActive(false);

@@ -40,7 +40,7 @@ public class TeleportingObject : ChallengeListener
     }
     IEnumerator Move()
     {
-        int position = 0;
+        int positionIndex = 0;
         while (shouldMove)
         {
             // Eight blinks of 2 × 2.5% each take 40% of moveTimer; with the 80% wait that is 120%,
@@ -55,11 +55,11 @@ public class TeleportingObject : ChallengeListener
             // Needs at least two distinct positions, or this loop never ends.
             do
             {
-                position = Random.Range(0, objectPositions.Count);
-            } while (objectPositions[position].position == transform.position);
+                positionIndex = Random.Range(0, objectPositions.Count);
+            } while (objectPositions[positionIndex].position == transform.position);
             exitParticleInstance = Instantiate(teleportParticles);
             exitParticleInstance.transform.SetPositionAndRotation(transform.position, transform.rotation);
-            transform.SetPositionAndRotation(objectPositions[position].position, objectPositions[position].rotation);
+            transform.SetPositionAndRotation(objectPositions[positionIndex].position, objectPositions[positionIndex].rotation);
             entranceParticleInstance = Instantiate(teleportParticles);
             entranceParticleInstance.transform.SetPositionAndRotation(transform.position, transform.rotation);
             yield return new WaitForSeconds(moveTimer * 0.8f);
