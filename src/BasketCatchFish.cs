@@ -26,11 +26,11 @@ public class BasketCatchFish : MonoBehaviour
     {
         foreach (MovePlayer player in playersInRange)
         {
-            PlayerHasFishManager dropFish = player.GetComponent<PlayerHasFishManager>();
-            if (dropFish.playerHasFish && Input.GetButtonDown(player.controller.interactButtonName))
+            PlayerHasFishManager hasFishScript = player.GetComponent<PlayerHasFishManager>();
+            if (hasFishScript.playerHasFish && Input.GetButtonDown(player.controller.interactButtonName))
             {
-                dropFish.playerHasFish = false;
-                Score(player, dropFish.fishType);
+                hasFishScript.playerHasFish = false;
+                Score(player, hasFishScript.fishType);
             }
         }
     }

@@ -8,7 +8,7 @@ public class ChallengeBasket : ChallengeListener
 {
 	[SerializeField] ChallengeScoreBoard scoreScript;
 	BoxCollider2D collider;
-	PlayerHasFishManager dropFish;
+	PlayerHasFishManager hasFishScript;
 	MovePlayer moveScript;
 
 	ParticleSystem particleSystem;
@@ -39,19 +39,19 @@ public class ChallengeBasket : ChallengeListener
 	private void CheckIfPlayerGaveFish(GameObject player)
 	{
 		//to get the script
-		dropFish = player.GetComponent<PlayerHasFishManager>();
+		hasFishScript = player.GetComponent<PlayerHasFishManager>();
 
 		//get the player's interact button to check which button the player pressed
 		moveScript = player.gameObject.GetComponent<MovePlayer>();
 		string interactButton = moveScript.controller.interactButtonName;
 
-		if (dropFish.playerHasFish)
+		if (hasFishScript.playerHasFish)
 		{
 			// Handing over the fish scores 1 and clears it, so a second press scores nothing until
 			// another fish is held.
 			if (Input.GetButtonDown(interactButton))
 			{
-				dropFish.playerHasFish = false;
+				hasFishScript.playerHasFish = false;
 				scoreScript.IncreaseScore(1);
 				player.GetComponentInChildren<ImageActive>().TurnInteractImageOff();
 				particleSystem.Play();
